@@ -353,6 +353,7 @@ public class DrakeFly : FPBaseEnemy
 			{
 				Action_Debris(j);
 			}
+			Action_ReleaseCrystals();
 			FPStage.CreateStageObject(Explosion.classID, position.x, position.y);
 			FPStage.DestroyStageObject(this);
 			FPAudio.PlaySfx(sfxExplode);

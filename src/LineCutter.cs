@@ -149,7 +149,7 @@ public class LineCutter : FPBaseEnemy
 		}
 		
 		// Facing is shown by mirroring the scale on x.
-		if (direction == FPObjectDirection.Left)
+		if (direction == FPDirection.FACING_LEFT)
 		{
 			scale.x = -1.0f;
 		}

@@ -149,7 +149,7 @@ public class Pendurum : FPBaseEnemy
 			state();
 		}
 		// Sprites face left by default, so facing right mirrors the x scale.
-		if (direction == Direction.Right)
+		if (direction == FPDirection.FACING_RIGHT)
 		{
 			scale.x = -1f;
 		}

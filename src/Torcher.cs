@@ -282,6 +282,7 @@ void State_Death() {
 		for(int d = 0; d < debrisSprites.Length; d++) {
 			Action_Debris(d);
 		}
+		Action_ReleaseCrystals();
 		FPStage.CreateStageObject(Explosion.classID,position.x,position.y);
 		// The gun child sprite is destroyed by hand here, and the base was let go at KO, so
 		// neither is left floating after the body is gone.
