@@ -27,6 +27,8 @@ public class FPStage : MonoBehaviour
         currentStage = this;
         objectsRegistered = false;
         platformTimer = 0;
+        foreach (List<FPBaseObject> list in objects)
+            list.RemoveAll(o => o == null);
 
         Own<Explosion>();
         Own<Debris>();
