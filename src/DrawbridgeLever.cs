@@ -113,7 +113,7 @@ public class DrawbridgeLever : FPBaseObject
                     if (p.state == p.State_Hanging)
                     {
                         BarWeight();
-                        p.position.y = position.y + 8 - p.hbTouch.top;
+                        p.position.y = position.y - 8 - p.hbTouch.top;
                     }
 
                 }

@@ -12,6 +12,8 @@ public class Explosion : FPEffect
     new void Start()
     {
         base.Start();
+        // Shown for less than a bell's 20 units of guard, so one blast kicks it once.
+        duration = 15;
         classID = FPStage.RegisterObjectType(gameObject, GetType().Name);
         objectID = classID;
     }

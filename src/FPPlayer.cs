@@ -90,6 +90,7 @@ public class FPPlayer : FPBaseObject
         health -= healthDamage;
         healthDamage = 0;
         velocity = new Vector2(hurtKnockbackX, hurtKnockbackY);
+        onGround = false;
         invincibilityTime = 60;
         genericTimer = 0;
         if (health > 0)

@@ -160,6 +160,8 @@ public class FallingLog : FPBaseObject {
 	}
 
 	void State_Fall () {
+        angle += rotationSpeed * FPStage.deltaTime;
+
         // Facing right, the log turns toward smaller angles; facing left, toward larger ones. The
         // turn rate is capped at 3 per frame unit either way.
         if (direction == FPDirection.FACING_RIGHT)
@@ -191,10 +193,6 @@ public class FallingLog : FPBaseObject {
                 FPAudio.PlaySfx(sfxSlam);
             }
         }
-
-        // The rotation step is applied after the end check, so the snap to endAngle takes effect
-        // on the following frame.
-        angle += rotationSpeed * FPStage.deltaTime;
 	}
 
     void State_Ground () {

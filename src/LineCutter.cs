@@ -372,6 +372,7 @@ public class LineCutter : FPBaseEnemy
 			{
 				spriteRenderer.sprite = bladeSprites[1];
 				hbAttack.enabled = true;
+				hbBlock.enabled = true;
 				transform.rotation = Quaternion.Euler (0, 0, angle + genericTimer * -45.0f);
 			}
 		}

@@ -122,12 +122,6 @@ public class Macer : FPBaseEnemy
                 state = State_Frozen;
                 // Stopping the animator holds the current frame while encased.
                 animator.speed = 0;
-                for (int i = 0; i < chainSprites.Length; i++)
-                {
-                    chainSprites[i].detachFromParent = true;
-                    chainSprites[i].parentObject = null;
-                }
-                Action_DetachSpikeball();
                 break;
         }
     }
@@ -359,6 +353,7 @@ public class Macer : FPBaseEnemy
 
         ball.velocity.y = shotVelocityY;
         ball.explodeTimer = shotDuration;
+        ball.gravityStrength = shotGravity;
         Warning warning = (Warning)FPStage.CreateStageObject(Warning.classID, position.x, position.y);
         // This warning follows the thrown ball rather than the Macer.
         warning.parentObject = ball;
@@ -397,6 +392,7 @@ public class Macer : FPBaseEnemy
                 ball.velocity.x *= -1;
             ball.velocity.y = shotVelocityY;
             ball.explodeTimer = shotDuration;
+            ball.gravityStrength = shotGravity;
         }
         Destroy(spikeballSprite.gameObject);
     }

@@ -44,6 +44,8 @@ public class SpeedGateTag : FPBaseObject
         // orientations.
         transform.rotation = Quaternion.Euler(0, 0, Mathf.RoundToInt(Random.Range(0f, 40f)) * 90);
         isReturning = false;
+        genericTimer = 0;
+        returnDelay = 0;
         state = State_Default;
         FPAudio.PlaySfx(sfxTag);
     }

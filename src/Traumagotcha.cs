@@ -399,10 +399,8 @@ public class Traumagotcha : FPBaseEnemy
 					}
 					else
 					{
-						// Hitbox offsets are in local space. When the sprite is mirrored to face
-						// left, x is negated so the box lines up with the visible laser.
-						hbLaser[i].left = -childLaser[i].xOffset - 60;
-						hbLaser[i].right = -childLaser[i].xOffset + 60;
+						hbLaser[i].left = childLaser[i].xOffset - 60;
+						hbLaser[i].right = childLaser[i].xOffset + 60;
 					}
 					hbLaser[i].bottom = childLaser[i].yOffset - 10;
 					hbLaser[i].top = childLaser[i].yOffset + 10;
@@ -450,8 +448,8 @@ public class Traumagotcha : FPBaseEnemy
 					}
 					else
 					{
-						hbLaser[i].left = -childLaser[i].xOffset - 60;
-						hbLaser[i].right = -childLaser[i].xOffset + 60;
+						hbLaser[i].left = childLaser[i].xOffset - 60;
+						hbLaser[i].right = childLaser[i].xOffset + 60;
 					}
 					hbLaser[i].bottom = childLaser[i].yOffset - 10;
 					hbLaser[i].top = childLaser[i].yOffset + 10;

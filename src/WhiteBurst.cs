@@ -72,6 +72,7 @@ public class WhiteBurst : FPBaseObject {
         // Unlike TinySplash, offsets never change here, so the burst just follows the parent.
         if (parentObject != null)
         {
+            origin = new Vector3(parentObject.position.x, parentObject.position.y, origin.z);
             setPos();
         }
 

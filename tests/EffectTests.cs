@@ -43,6 +43,13 @@ public class EffectTests
         Sparkle sparkle = Assert.Single(TestStage.InPlay<Sparkle>(Sparkle.classID));
         Assert.Equal(tag.position, sparkle.position);
         Assert.Equal(1, player.crystals);
+
+        // The same pooled tag again: it waits 2 * 2, then glides from the start once more.
+        Assert.Same(tag, FPStage.CreateStageObject(SpeedGateTag.classID, 0, 0));
+        tag.parentObject = player;
+        TestStage.Run(6);
+        Assert.Equal(10, tag.position.x, 3);
+        Assert.Equal(1, player.crystals);
     }
 
     [Fact]
@@ -128,6 +135,7 @@ public class EffectTests
         player.position = new Vector2(200.9f, 80);
         TestStage.Run(1);
         Assert.Equal(new Vector2(212, 76), splash.position);
+        Assert.Equal(new Vector2(192, 92), burst.position);
         TestStage.Run(7);
         Assert.Equal(new Vector2(27, 36), spark.position);
         Assert.True(spark.gameObject.activeSelf);

@@ -51,6 +51,10 @@ public class EnemyTests2
         Assert.Equal("State_Default", State(cutter));
         TestStage.Run(1);
         Assert.Equal("State_Appear", State(cutter));
+        TestStage.RunUntil(() => cutter.hbAttack.enabled);   // the second spin's blade blocks too
+        player.hbAttack = TestStage.Box(16, 16);
+        player.position = cutter.position;
+        Assert.Equal(3, cutter.DamageCheck());
     }
 
     [Fact]
@@ -79,14 +83,26 @@ public class EnemyTests2
         Assert.Equal(6, thrown.velocity.y);
         Assert.InRange(thrown.velocity.x, -7, -7 * Mathf.Cos(Deg(36)));
         Assert.Equal(-4, thrown.position.y);
+        TestStage.Run(1);
+        Assert.Equal(5.5f, thrown.velocity.y);              // under shotGravity
         Assert.Equal(200, TestStage.InPlay<Warning>(Warning.classID).Single(w => w.parentObject == thrown).duration);
         Assert.False(macer.spikeballSprite.GetComponent<SpriteRenderer>().enabled);
+        TestStage.RunUntil(() => macer.spikeballSprite.GetComponent<SpriteRenderer>().enabled);
+        FPPlayer freezer = TestStage.Attacker(100, 0, 1, true);
+        TestStage.Run(2);
+        FPStage.DestroyStageObject(freezer);
+        Assert.True(macer.frozen);
+        Assert.All(chain, c => Assert.Same(macer, c.parentObject));     // keeps chain and ball while encased
+        TestStage.RunUntil(() => !macer.frozen, 130);
+        TestStage.RunUntil(() => !macer.spikeballSprite.GetComponent<SpriteRenderer>().enabled);  // swings and throws again
         TestStage.RunUntil(() => macer.spikeballSprite.GetComponent<SpriteRenderer>().enabled);
         TestStage.Attacker(100, 0);
         TestStage.Run(1);
         Assert.True(macer.spikeballSprite == null);
         MacerBall dropped = TestStage.InPlay<MacerBall>(MacerBall.classID).Single(b => b.position.y == -4);
         Assert.Equal(6, dropped.velocity.y);
+        TestStage.Run(1);
+        Assert.Equal(5.5f, dropped.velocity.y);
         Assert.All(chain, c => Assert.True(c.detachFromParent && c.parentObject == null));
         TestStage.RunUntil(() => !macer.gameObject.activeSelf, 11);
         Assert.Equal(4, TestStage.InPlay<Debris>(Debris.classID).Count);
@@ -98,6 +114,7 @@ public class EnemyTests2
     {
         TestStage.New(-200);
         FPPlayer player = TestStage.Player(100, -70);
+        player.onGround = true;
         Pendurum pendurum = TestStage.Place<Pendurum>(100, 0);
         pendurum.patrolWidth = 32;
         pendurum.patrolSpeedX = 2;
@@ -113,6 +130,11 @@ public class EnemyTests2
         TestStage.RunUntil(() => player.health < 10, 10);
         Assert.Equal(9.5f, player.health);
         Assert.Single(TestStage.InPlay<HitSpark>(HitSpark.classID));
+        TestStage.Run(12);                                  // knocked off the ground, it comes back down
+        float high = player.position.y;
+        TestStage.Run(1);
+        Assert.True(player.position.y < high);
+        Assert.Equal(player.State_Hurt, player.state);
         TestStage.Run(10);
         FPChildSprite ball = pendurum.childBall;
         float swing = Mathf.Sin(Deg(4 * (EngineLoop.frameCount - 1)) + 90) * 30;
@@ -215,15 +237,18 @@ public class EnemyTests2
         Assert.Equal(0, cannon.position.y);
     }
 
-    [Fact]
-    public void Traumagotcha()
+    [Theory]
+    [InlineData(FPDirection.FACING_RIGHT)]
+    [InlineData(FPDirection.FACING_LEFT)]
+    public void Traumagotcha(FPDirection facing)
     {
+        float s = facing == FPDirection.FACING_RIGHT ? 1 : -1;   // the run mirrored about x 200
         TestStage.New();
-        FPPlayer player = TestStage.Player(134, 60);
+        FPPlayer player = TestStage.Player(200 - 66 * s, 60);
         Traumagotcha drone = TestStage.Place<Traumagotcha>(200, 100);
         drone.patrolWidth = 200;
         drone.patrolHeight = 8;
-        drone.direction = FPDirection.FACING_RIGHT;
+        drone.direction = facing;
         drone.childOrb = TestStage.Parts("TraumaOrb", 4);
         drone.childLaser = TestStage.Parts("TraumaLaser", 2);
         drone.hbLaser = new FPHitBox[2];
@@ -231,17 +256,17 @@ public class EnemyTests2
         drone.orbSpriteOn = Resources.Load<Sprite>("OrbOn");
         drone.hbWeakpoint = TestStage.Box(16, 16);
         TestStage.Run(11);
-        Assert.Equal(220, drone.position.x);
+        Assert.Equal(200 + 20 * s, drone.position.x);
         Assert.Equal(100 + Mathf.Sin(Deg(27)) * 8, drone.position.y, 4);
         TestStage.RunUntil(() => State(drone) == "State_Shooting");
         Assert.Equal(52, EngineLoop.frameCount);
-        Assert.Equal(302, drone.position.x);
-        Assert.Equal(FPDirection.FACING_RIGHT, drone.direction);
+        Assert.Equal(200 + 102 * s, drone.position.x);
+        Assert.Equal(facing, drone.direction);
         TestStage.Run(40);
         FPChildSprite[] orbs = (FPChildSprite[])drone.childOrb.Clone();
         for (int i = 0; i < 4; i++)
         {
-            Assert.Equal(134 + (i % 2 == 0 ? -60 : 60), orbs[i].transform.position.x, 3);
+            Assert.Equal(player.position.x + (i % 2 == 0 ? -60 : 60), orbs[i].transform.position.x, 3);
             Assert.Equal(60 + (i < 2 ? 40 : -40), orbs[i].transform.position.y, 3);
         }
         Assert.All(drone.childLaser, l => Assert.True(l.childSprite.enabled));
@@ -252,7 +277,7 @@ public class EnemyTests2
         TestStage.Run(28);
         // Both lasers sweep onto the player in the same frame: one each.
         Assert.Equal(8, player.health);
-        TestStage.Attacker(302, drone.position.y);
+        TestStage.Attacker(drone.position.x, drone.position.y);
         TestStage.Run(1);
         Assert.Equal("State_Death", State(drone));
         Assert.All(drone.childLaser, l => Assert.True(l == null));

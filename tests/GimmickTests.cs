@@ -97,6 +97,7 @@ public class GimmickTests
         TestStage.Run(10);
         Assert.Equal(90, bridge.angle);
         Assert.Equal(60.2f, lever.position.y, 3);
+        Assert.Equal(60 - 8 - first.hbTouch.top, first.position.y);    // 8 under the sunk bar's catch line
 
         first.state = null;
         first.position = new Vector2(-500, 0);
@@ -151,14 +152,12 @@ public class GimmickTests
         Assert.Equal(new Vector2(96, 16), scriptedCollider.size);
 
         TestStage.Run(150);
-        // The fall snaps to endAngle, then still adds that frame's step (70 frames of 0.0375).
-        float rest = log.angle;
-        Assert.Equal(-90 - 70 * 0.0375f, rest, 3);
-        Assert.Equal(90 + 70 * 0.0375f, scripted.angle, 3);
+        Assert.Equal(-90, log.angle);
+        Assert.Equal(90, scripted.angle);
         Assert.False(walker.mustRotate);
         walker.colliderGround = collider;
         TestStage.Run(20);
-        Assert.Equal(rest, log.angle);
+        Assert.Equal(-90, log.angle);
         Assert.True(walker.mustRotate);
         Assert.False(idle.mustRotate);
     }
@@ -328,9 +327,12 @@ public class GimmickTests
         TestStage.Run(1);
         Assert.Equal(6, Mathf.Abs(bell.velocity.x));
         Assert.Equal(4.5f, bell.velocity.y);
+        bell.velocity.y = 0;                                // only a kick sets it
         TestStage.Run(5);
         Assert.True(Mathf.Abs(bell.angle) > 5);
         Assert.Equal(3, TestStage.InPlay<ItemCrystal>(ItemCrystal.classID).Count);
+        TestStage.Run(30);
+        Assert.Equal(0, bell.velocity.y);                   // one blast, one kick
         TestStage.RunUntil(() => bell.angle == 0 && bell.velocity.x == 0, 600);
         TestStage.Run(10);
         Assert.Equal(0, bell.angle);
