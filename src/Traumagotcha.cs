@@ -392,16 +392,8 @@ public class Traumagotcha : FPBaseEnemy
 				{
 					childLaser[i].childSprite.enabled = true;
 
-					if (direction == FPDirection.FACING_RIGHT)
-					{
-						hbLaser[i].left = childLaser[i].xOffset - 60;
-						hbLaser[i].right = childLaser[i].xOffset + 60;
-					}
-					else
-					{
-						hbLaser[i].left = childLaser[i].xOffset - 60;
-						hbLaser[i].right = childLaser[i].xOffset + 60;
-					}
+					hbLaser[i].left = childLaser[i].xOffset - 60;
+					hbLaser[i].right = childLaser[i].xOffset + 60;
 					hbLaser[i].bottom = childLaser[i].yOffset - 10;
 					hbLaser[i].top = childLaser[i].yOffset + 10;
 					hbLaser[i].enabled = true;
@@ -441,16 +433,8 @@ public class Traumagotcha : FPBaseEnemy
 
 					childLaser[i].childSprite.enabled = true;
 
-					if (direction == FPDirection.FACING_RIGHT)
-					{
-						hbLaser[i].left = childLaser[i].xOffset - 60;
-						hbLaser[i].right = childLaser[i].xOffset + 60;
-					}
-					else
-					{
-						hbLaser[i].left = childLaser[i].xOffset - 60;
-						hbLaser[i].right = childLaser[i].xOffset + 60;
-					}
+					hbLaser[i].left = childLaser[i].xOffset - 60;
+					hbLaser[i].right = childLaser[i].xOffset + 60;
 					hbLaser[i].bottom = childLaser[i].yOffset - 10;
 					hbLaser[i].top = childLaser[i].yOffset + 10;
 					hbLaser[i].enabled = true;
