@@ -383,9 +383,7 @@ public class DrakeCoccoon : FPBaseEnemy {
 				if ((web.position.x > start.x - genericTimer)
 				&& (web.position.x < start.x + genericTimer)) {
 					web.Action_Break();
-					// The float range 0 to 2 is truncated to an int, so only index 0 or 1 is
-					// picked.
-					FPAudio.PlayStaticSfx(sfxExplode[((int)UnityEngine.Random.Range(0f,2f))]);
+					FPAudio.PlayStaticSfx(sfxExplode[UnityEngine.Random.Range(0, sfxExplode.Length)]);
 				}
 			}
 		}

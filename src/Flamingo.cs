@@ -626,9 +626,7 @@ public class Flamingo : FPBaseEnemy {
 				
 			FPStage.CreateStageObject(Explosion.classID, (this.position.x + UnityEngine.Random.Range(-24f, 24f)), (this.position.y + UnityEngine.Random.Range(-24f, 24f)));
 			this.flashTime = 2f;
-			// The float Range cast to int gives 0 or 1, and only exactly at the inclusive upper
-			// bound gives 2.
-			FPAudio.PlaySfx(this.sfxExplode[(int)UnityEngine.Random.Range(0f, 2f)]);
+			FPAudio.PlaySfx(this.sfxExplode[UnityEngine.Random.Range(0, this.sfxExplode.Length)]);
 		}
 
 		if (this.genericTimer > 10f) {

@@ -437,6 +437,7 @@ public class LineCutter : FPBaseEnemy
 		{
 			// Each time the tail timer runs out, the head snaps back to the newest dropped
 			// segment. That segment is then cleared and hidden.
+			currentTailSprite--;
 			offset = new Vector2 (tailSprites[currentTailSprite].transform.position.x - origin.x, tailSprites[currentTailSprite].transform.position.y - origin.y);
 			tailSpriteTimer += 26;
 			
@@ -446,12 +447,10 @@ public class LineCutter : FPBaseEnemy
 			tailSprites[currentTailSprite].transform.rotation = Quaternion.Euler(0, 0, 0);
 			tailSprites[currentTailSprite].xOffset = 0;
 			tailSprites[currentTailSprite].yOffset = 0;
-			
-			currentTailSprite--;
 		}
 		tailSpriteTimer -= FPStage.deltaTime * timeMove;
 		//Move toward the origin
-		offset -= new Vector2 (Mathf.Cos (Mathf.Deg2Rad * angle) * timeMove, Mathf.Sin (Mathf.Deg2Rad * angle) * timeMove);
+		offset -= new Vector2 (Mathf.Cos (Mathf.Deg2Rad * angle) * timeMove * FPStage.deltaTime, Mathf.Sin (Mathf.Deg2Rad * angle) * timeMove * FPStage.deltaTime);
 		position = new Vector2 (origin.x + offset.x, origin.y + offset.y);
 		//Path Animation
 		if (angleChangeTimer <= 0 && currentTargetAngle > 0)
@@ -462,11 +461,11 @@ public class LineCutter : FPBaseEnemy
 		angleChangeTimer -= FPStage.deltaTime * timeMove;
 		if (angle > targetAngle[currentTargetAngle])
 		{
-			angle = Mathf.Max (angle - rotateSpeed, targetAngle[currentTargetAngle]);
+			angle = Mathf.Max (angle - rotateSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		}
 		else if (angle < targetAngle[currentTargetAngle])
 		{
-			angle = Mathf.Min (angle + rotateSpeed, targetAngle[currentTargetAngle]);
+			angle = Mathf.Min (angle + rotateSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		}
 		//Set the angles for each tail sprite back out of the ground
 		for (int i = 0; i < tailSprites.Length; i++)

@@ -263,9 +263,7 @@ public class Macer : FPBaseEnemy
         {
             FPStage.CreateStageObject(SmokeBlast.classID, position.x + UnityEngine.Random.Range(-24.0f, 24.0f), position.y + UnityEngine.Random.Range(-24.0f, 24.0f));
             flashTime = 2;
-            // The float roll is truncated to an index. It gives 0 or 1, and 2 only when the roll
-            // equals the maximum exactly.
-            FPAudio.PlaySfx(sfxExplode[(int)UnityEngine.Random.Range(0.0f, 2)]);
+            FPAudio.PlaySfx(sfxExplode[UnityEngine.Random.Range(0, sfxExplode.Length)]);
         }
         if (shootTimer > 10)
         {

@@ -109,10 +109,6 @@ public class PlantBlock : FPBaseEnemy {
 			case 2:
 				FPAudio.PlayStaticSfx(sfxHit);
 
-				// The block is pushed back 0.1 in z while dead; the respawn step in State_Inactive
-				// undoes this.
-				transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.1f);
-
 				state = State_Death;
 
 				break;
@@ -175,6 +171,9 @@ public class PlantBlock : FPBaseEnemy {
 
 		// Prepare to reset
 
+		// The block is pushed back 0.1 in z while dead; the respawn step in State_Inactive
+		// undoes this.
+		transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z + 0.1f);
 		GetComponent<BoxCollider2D>().enabled = false;
 		GetComponent<SpriteRenderer>().color = new Color(0.2f, 0.35f, 0.35f, 1);
 		activationMode = FPActivationMode.ALWAYS_ACTIVE;
@@ -267,11 +266,13 @@ public class PlantBlock : FPBaseEnemy {
 
 					isFalling = false;
 
-					// The collider comes back on at landing only if the block was not destroyed
-					// while falling.
+					// The collider and range activation come back at landing only if the block was
+					// not destroyed while falling.
 					if (state != State_Death && state != State_Inactive)
+					{
 						GetComponent<BoxCollider2D>().enabled = true;
-					activationMode = FPActivationMode.XY_RANGE;
+						activationMode = FPActivationMode.XY_RANGE;
+					}
 
 					entity = null;
 

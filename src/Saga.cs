@@ -138,7 +138,7 @@ public class Saga : FPBaseEnemy
 		{
 			animator.Play("Hide");
 			// Sprite and collider switch off only after the Hide clip has finished once.
-			if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+			if (animator.GetCurrentAnimatorStateInfo(0).IsName("Hide") && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
 			{
 				spriteRenderer.enabled = false;
 				boxCollider.enabled = false;

@@ -84,6 +84,7 @@ public class SpeedGateTag : FPBaseObject
             // Over the limit, e.g. returnDelay 0 and limit 100, the 101st tag converts at once.
             if (parentObject.bonusTags  > (returnDelay * 0.5f) + tagLimitPerPlayer)
             {
+                parentObject.bonusTags -= 1;
                 AddCrystal();
                 parentObject.energy -= parentObject.energyRecoverRate * 5;
             }

@@ -178,7 +178,7 @@ public class Traumagotcha : FPBaseEnemy
 				// drone's velocity plus a random ±2.
 				for (int i = 0; i < childLaser.Length; i++)
 				{
-					if (childLaser[i].gameObject != null)
+					if (childLaser[i] != null)
 					{
 						Destroy(childLaser[i].gameObject);
 					}

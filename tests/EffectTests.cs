@@ -50,6 +50,19 @@ public class EffectTests
         TestStage.Run(6);
         Assert.Equal(10, tag.position.x, 3);
         Assert.Equal(1, player.crystals);
+
+        // Over the per-player limit only the excess converts at once: 3 tags, limit 1, 2 crystals.
+        player.bonusBarTimer = 50;
+        player.bonusTags = 3;
+        for (int i = 0; i < 3; i++)
+        {
+            SpeedGateTag waiting = (SpeedGateTag)FPStage.CreateStageObject(SpeedGateTag.classID, 0, 0);
+            waiting.parentObject = player;
+            waiting.tagLimitPerPlayer = 1;
+        }
+        TestStage.Run(1);
+        Assert.Equal(1, player.bonusTags);
+        Assert.Equal(3, player.crystals);
     }
 
     [Fact]

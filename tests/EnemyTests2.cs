@@ -45,6 +45,7 @@ public class EnemyTests2
         TestStage.RunUntil(() => State(cutter) == "State_Default");
         Assert.Equal(new Vector2(200, 0), cutter.position);
         Assert.Equal(90, cutter.angle);
+        Assert.All(cutter.tailSprites, t => Assert.True(t.xOffset == 0 && t.yOffset == 0));   // every dropped segment dug back in
         player.state = null;
         player.position = new Vector2(220, 50);
         TestStage.Run(50);

@@ -288,6 +288,20 @@ public class GimmickTests
         TestStage.Run(10);
         Assert.Equal(36, block.position.y);
         Assert.False(collider.enabled);
+
+        // A block broken while it falls lands still always active, so it keeps running to respawn.
+        PlantBlock broken = TestStage.Place<PlantBlock>(300, 300);
+        broken.hbWeakpoint = TestStage.Box(16, 16);
+        broken.fallTrigger = other;
+        broken.fallDistance = -64;
+        broken.gameObject.AddComponent<BoxCollider2D>();
+        TestStage.Run(3);
+        FPPlayer attacker = TestStage.Attacker(300, broken.position.y);
+        TestStage.Run(1);
+        FPStage.DestroyStageObject(attacker);
+        TestStage.RunUntil(() => broken.position.y == 236, 30);
+        Assert.Equal("State_Inactive", broken.state.Method.Name);
+        Assert.Equal(FPActivationMode.ALWAYS_ACTIVE, broken.activationMode);
     }
 
     [Fact]
