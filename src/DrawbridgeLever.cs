@@ -61,7 +61,7 @@ public class DrawbridgeLever : FPBaseObject
 		{
 			FPPlayer p = (FPPlayer)player;
 
-            if (FPCollision.CheckAABB((FPBaseObject)this, barDimensions, player, p.hbTouch))
+            if (FPCollision.CheckAABB(this, barDimensions, player, p.hbTouch))
             {
                 if (p.state != p.State_Hurt && p.state != p.State_KO && p.barTimer <= 0f)
                 {
@@ -133,7 +133,7 @@ public class DrawbridgeLever : FPBaseObject
 			{
 				// Clamps a hanging player inside the edge boxes and zeroes horizontal speed so
 				// they stop at the bar's ends.
-				if (FPCollision.CheckAABB((FPBaseObject)this, barEdgeRight, player, p.hbTouch))
+				if (FPCollision.CheckAABB(this, barEdgeRight, player, p.hbTouch))
 				{
 					p = (FPPlayer)player;
 					
@@ -144,7 +144,7 @@ public class DrawbridgeLever : FPBaseObject
 						p.hangingRightEdge = true;
 					}
 				}
-				else if (FPCollision.CheckAABB((FPBaseObject)this, barEdgeLeft, player, p.hbTouch))
+				else if (FPCollision.CheckAABB(this, barEdgeLeft, player, p.hbTouch))
 				{
 					p = (FPPlayer)player;
 					

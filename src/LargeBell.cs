@@ -77,8 +77,7 @@ public class LargeBell : FPBaseEnemy
 		// Forced to zero every frame before DamageCheck.
 		health = 0;
 		
-        int damageCheck = DamageCheck();
-        switch (damageCheck)
+        switch (DamageCheck())
         {
             // Only damage result 2 releases items and rings; other results are ignored.
             case 2:
@@ -141,7 +140,7 @@ public class LargeBell : FPBaseEnemy
             {
                 Explosion e = (Explosion)explosion;
 
-                if (FPCollision.CheckOOBB((FPBaseObject)this, hbWeakpoint, explosion, e.hbTouch) == true)
+                if (FPCollision.CheckOOBB(this, hbWeakpoint, explosion, e.hbTouch) == true)
                 {
                     velocity.y = 4.5f;
                     // Random.Range with ints excludes 2, so this gives -6 or 6: a kick left or

@@ -75,7 +75,6 @@ public class MovingTrain : FPBaseObject
 			
 			FPBaseObject player = null;
 
-			player = null;
 			while (FPStage.ForEach(FPPlayer.classID, ref player))
 			{
 				FPPlayer p = (FPPlayer)player;
