@@ -83,31 +83,31 @@ public class Flamingo : FPBaseEnemy {
 			pointB.z = 0f;
 			
 			// top line
-			pointA.x = (float)(this.transform.position.x + hbWeakpoint.left);
-			pointB.x = (float)(this.transform.position.x + hbWeakpoint.right);
-			pointA.y = (float)(this.transform.position.y + hbWeakpoint.top);
-			pointB.y = (float)(this.transform.position.y + hbWeakpoint.top);
+			pointA.x = this.transform.position.x + hbWeakpoint.left;
+			pointB.x = this.transform.position.x + hbWeakpoint.right;
+			pointA.y = this.transform.position.y + hbWeakpoint.top;
+			pointB.y = this.transform.position.y + hbWeakpoint.top;
 			Gizmos.DrawLine(pointA, pointB);
 			
 			// bottom line
-			pointA.x = (float)(this.transform.position.x + hbWeakpoint.left);
-			pointB.x = (float)(this.transform.position.x + hbWeakpoint.right);
-			pointA.y = (float)(this.transform.position.y + hbWeakpoint.bottom);
-			pointB.y = (float)(this.transform.position.y + hbWeakpoint.bottom);
+			pointA.x = this.transform.position.x + hbWeakpoint.left;
+			pointB.x = this.transform.position.x + hbWeakpoint.right;
+			pointA.y = this.transform.position.y + hbWeakpoint.bottom;
+			pointB.y = this.transform.position.y + hbWeakpoint.bottom;
 			Gizmos.DrawLine(pointA, pointB);
 			
 			// left line
-			pointA.x = (float)(this.transform.position.x + hbWeakpoint.left);
-			pointB.x = (float)(this.transform.position.x + hbWeakpoint.left);
-			pointA.y = (float)(this.transform.position.y + hbWeakpoint.top);
-			pointB.y = (float)(this.transform.position.y + hbWeakpoint.bottom);
+			pointA.x = this.transform.position.x + hbWeakpoint.left;
+			pointB.x = this.transform.position.x + hbWeakpoint.left;
+			pointA.y = this.transform.position.y + hbWeakpoint.top;
+			pointB.y = this.transform.position.y + hbWeakpoint.bottom;
 			Gizmos.DrawLine(pointA, pointB);
 			
 			// right line
-			pointA.x = (float)(this.transform.position.x + hbWeakpoint.right);
-			pointB.x = (float)(this.transform.position.x + hbWeakpoint.right);
-			pointA.y = (float)(this.transform.position.y + hbWeakpoint.top);
-			pointB.y = (float)(this.transform.position.y + hbWeakpoint.bottom);
+			pointA.x = this.transform.position.x + hbWeakpoint.right;
+			pointB.x = this.transform.position.x + hbWeakpoint.right;
+			pointA.y = this.transform.position.y + hbWeakpoint.top;
+			pointB.y = this.transform.position.y + hbWeakpoint.bottom;
 			Gizmos.DrawLine(pointA, pointB);
 		}
 		
@@ -121,31 +121,31 @@ public class Flamingo : FPBaseEnemy {
 			pointB.z = 0f;
 			
 			// top line
-			pointA.x = (float)(this.transform.position.x + hbBlock.left);
-			pointB.x = (float)(this.transform.position.x + hbBlock.right);
-			pointA.y = (float)(this.transform.position.y + hbBlock.top);
-			pointB.y = (float)(this.transform.position.y + hbBlock.top);
+			pointA.x = this.transform.position.x + hbBlock.left;
+			pointB.x = this.transform.position.x + hbBlock.right;
+			pointA.y = this.transform.position.y + hbBlock.top;
+			pointB.y = this.transform.position.y + hbBlock.top;
 			Gizmos.DrawLine(pointA, pointB);
 			
 			// bottom line
-			pointA.x = (float)(this.transform.position.x + hbBlock.left);
-			pointB.x = (float)(this.transform.position.x + hbBlock.right);
-			pointA.y = (float)(this.transform.position.y + hbBlock.bottom);
-			pointB.y = (float)(this.transform.position.y + hbBlock.bottom);
+			pointA.x = this.transform.position.x + hbBlock.left;
+			pointB.x = this.transform.position.x + hbBlock.right;
+			pointA.y = this.transform.position.y + hbBlock.bottom;
+			pointB.y = this.transform.position.y + hbBlock.bottom;
 			Gizmos.DrawLine(pointA, pointB);
 			
 			// left line
-			pointA.x = (float)(this.transform.position.x + hbBlock.left);
-			pointB.x = (float)(this.transform.position.x + hbBlock.left);
-			pointA.y = (float)(this.transform.position.y + hbBlock.top);
-			pointB.y = (float)(this.transform.position.y + hbBlock.bottom);
+			pointA.x = this.transform.position.x + hbBlock.left;
+			pointB.x = this.transform.position.x + hbBlock.left;
+			pointA.y = this.transform.position.y + hbBlock.top;
+			pointB.y = this.transform.position.y + hbBlock.bottom;
 			Gizmos.DrawLine(pointA, pointB);
 			
 			// right line
-			pointA.x = (float)(this.transform.position.x + hbBlock.right);
-			pointB.x = (float)(this.transform.position.x + hbBlock.right);
-			pointA.y = (float)(this.transform.position.y + hbBlock.top);
-			pointB.y = (float)(this.transform.position.y + hbBlock.bottom);
+			pointA.x = this.transform.position.x + hbBlock.right;
+			pointB.x = this.transform.position.x + hbBlock.right;
+			pointA.y = this.transform.position.y + hbBlock.top;
+			pointB.y = this.transform.position.y + hbBlock.bottom;
 			Gizmos.DrawLine(pointA, pointB);
 		}
 	}
@@ -154,17 +154,17 @@ public class Flamingo : FPBaseEnemy {
 	private void OnDrawGizmos() {
 		Gizmos.color = new UnityEngine.Color(1.0f, 1.0f, 1.0f, 1.0f);
 		
-		Vector3 pointC;
-		pointC.z = 00f;
-		Vector3 pointD;
-		pointD.z = 01f;
+		Vector3 boxCenter;
+		boxCenter.z = 0f;
+		Vector3 boxSize;
+		boxSize.z = 1f;
 		// The preview box width is 0.4 of the step range. With minStep 0 and maxStep 360 the box
 		// is 144 wide, centred 72 units behind the enemy.
-		pointD.x = ((float)maxStep - (float)minStep) * 0.4f;
-		pointD.y = 12f;
-		pointC.x = (float)(this.transform.position.x - ((float)maxStep * 0.2f)) + (float)(-((float)minStep * 0.2f));
-		pointC.y = (float)(this.transform.position.y - 81);
-		Gizmos.DrawWireCube(pointC, pointD);
+		boxSize.x = (maxStep - minStep) * 0.4f;
+		boxSize.y = 12f;
+		boxCenter.x = this.transform.position.x - maxStep * 0.2f - minStep * 0.2f;
+		boxCenter.y = this.transform.position.y - 81;
+		Gizmos.DrawWireCube(boxCenter, boxSize);
 	}
 	
 	
@@ -177,25 +177,25 @@ public class Flamingo : FPBaseEnemy {
 		state = new FPObjectState(State_Default);
 		startY = this.transform.position.y;
 		
-		shoulderSprite = (FPChildSprite)Instantiate((FPChildSprite)shoulderSprite);
+		shoulderSprite = Instantiate(shoulderSprite);
 		shoulderSprite.parentObject = this;
 		
-		frontLegSpriteA = (FPChildSprite)Instantiate((FPChildSprite)frontLegSpriteA);
+		frontLegSpriteA = Instantiate(frontLegSpriteA);
 		frontLegSpriteA.parentObject = this;
-		frontLegSpriteB = (FPChildSprite)Instantiate((FPChildSprite)frontLegSpriteB);
+		frontLegSpriteB = Instantiate(frontLegSpriteB);
 		frontLegSpriteB.parentObject = this;
-		frontLegSpriteC = (FPChildSprite)Instantiate((FPChildSprite)frontLegSpriteC);
+		frontLegSpriteC = Instantiate(frontLegSpriteC);
 		frontLegSpriteC.parentObject = this;
-		frontLegSpriteD = (FPChildSprite)Instantiate((FPChildSprite)frontLegSpriteD);
+		frontLegSpriteD = Instantiate(frontLegSpriteD);
 		frontLegSpriteD.parentObject = this;
 		
-		backLegSpriteA = (FPChildSprite)Instantiate((FPChildSprite)backLegSpriteA);
+		backLegSpriteA = Instantiate(backLegSpriteA);
 		backLegSpriteA.parentObject = this;
-		backLegSpriteB = (FPChildSprite)Instantiate((FPChildSprite)backLegSpriteB);
+		backLegSpriteB = Instantiate(backLegSpriteB);
 		backLegSpriteB.parentObject = this;
-		backLegSpriteC = (FPChildSprite)Instantiate((FPChildSprite)backLegSpriteC);
+		backLegSpriteC = Instantiate(backLegSpriteC);
 		backLegSpriteC.parentObject = this;
-		backLegSpriteD = (FPChildSprite)Instantiate((FPChildSprite)backLegSpriteD);
+		backLegSpriteD = Instantiate(backLegSpriteD);
 		backLegSpriteD.parentObject = this;
 		
 		this.animator = this.GetComponent<Animator>();
@@ -265,10 +265,10 @@ public class Flamingo : FPBaseEnemy {
 		// freezes: health is pinned to 1 and the animator stops until the frozen state ends.
 		switch (this.DamageCheck())
         {
-			case 1:
+			case FPHitResult.HIT_WEAK:
 				flashTime = 2f;
 				break;
-			case 2:
+			case FPHitResult.KILL:
 				this.flashTime = 2f;
 				FPAudio.PlaySfx(sfxKO);
 				this.genericTimer = 0;
@@ -280,7 +280,7 @@ public class Flamingo : FPBaseEnemy {
 			case 3:
 				FPAudio.PlaySfx(sfxBlock);
 				break;
-			case 4:
+			case FPHitResult.FREEZE:
 				this.health = 1;
 				this.state = new FPObjectState(this.State_Frozen);
 				this.animator.speed = 0;
@@ -320,8 +320,8 @@ public class Flamingo : FPBaseEnemy {
 		
 		if (turning == true) {
 			this.animator.Play("Turn");
-			float kknee = -46;
-			float lenlen = -36;
+			float thighLength = -46;
+			float shinLength = -36;
 			//Making a turn!
 			this.shoulderSprite.childSprite.enabled = false;
 
@@ -331,41 +331,41 @@ public class Flamingo : FPBaseEnemy {
 			this.frontLegSpriteA.xOffset = 15;
 			this.frontLegSpriteA.angle = 0;
 			
-			this.frontLegSpriteB.xOffset = 15; //abcd ref xy
-			this.frontLegSpriteB.yOffset = kknee;
+			this.frontLegSpriteB.xOffset = 15;
+			this.frontLegSpriteB.yOffset = thighLength;
  
-			this.frontLegSpriteC.xOffset = 15; //abcd ref xy
-			this.frontLegSpriteC.yOffset = kknee;
+			this.frontLegSpriteC.xOffset = 15;
+			this.frontLegSpriteC.yOffset = thighLength;
 
 			//Feet work in different ways on a turn, so
-			this.frontLegSpriteC.angle = Mathf.Sin(0.0174532925f * ((walkStep + 180) - 80) ) * (-90) + 90; //abcd ref Angle
+			this.frontLegSpriteC.angle = Mathf.Sin(Mathf.Deg2Rad * ((walkStep + 180) - 80) ) * (-90) + 90;
 			this.frontLegSpriteD.xOffset = 15;
-			this.frontLegSpriteD.yOffset = frontLegSpriteC.yOffset + Mathf.Cos(0.0174532925f * ((Mathf.Sin(0.0174532925f * (((walkStep + 180) - 80)))) * (-60) + 60)) * lenlen; //abcd ref xy
+			this.frontLegSpriteD.yOffset = frontLegSpriteC.yOffset + Mathf.Cos(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * (((walkStep + 180) - 80)))) * (-60) + 60)) * shinLength;
 			
 			// sin*2+1 is clamped to 0..2 and truncated, so the foot frame is 0 while sin is below
 			// 0 and 2 once sin reaches 0.5. The frame arrays therefore need at least three
 			// entries.
-			this.frontLegSpriteD.childSprite.sprite = this.frontLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(0.0174532925f*(walkStep + 270))*2+1), 2)];
+			this.frontLegSpriteD.childSprite.sprite = this.frontLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(Mathf.Deg2Rad*(walkStep + 270))*2+1), 2)];
 			
 			//[2]
 			this.backLegSpriteA.xOffset = -15;
 			this.backLegSpriteA.angle = 0;
 			
 			this.backLegSpriteB.xOffset = -15;
-			this.backLegSpriteB.yOffset = kknee;
+			this.backLegSpriteB.yOffset = thighLength;
         
 			this.backLegSpriteC.xOffset = -15;
-			this.backLegSpriteC.yOffset = kknee;
-			this.backLegSpriteC.angle = Mathf.Sin(0.0174532925f * (walkStep-80) ) * (-90) + 90;
+			this.backLegSpriteC.yOffset = thighLength;
+			this.backLegSpriteC.angle = Mathf.Sin(Mathf.Deg2Rad * (walkStep-80) ) * (-90) + 90;
 
 			this.backLegSpriteD.xOffset = -15;
-			this.backLegSpriteD.yOffset = backLegSpriteC.yOffset + Mathf.Cos(0.0174532925f * ((Mathf.Sin(0.0174532925f * (walkStep-80))) * (-60) + 60)) * lenlen;
+			this.backLegSpriteD.yOffset = backLegSpriteC.yOffset + Mathf.Cos(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * (walkStep-80))) * (-60) + 60)) * shinLength;
 
-			this.backLegSpriteD.childSprite.sprite = this.backLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(0.0174532925f*(walkStep + 90))*2+1), 2)];
+			this.backLegSpriteD.childSprite.sprite = this.backLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(Mathf.Deg2Rad*(walkStep + 90))*2+1), 2)];
 			//END
 			
 			//Ok, now for the actual turning
-			this.turnTime -= FPStage.deltaTime * 1;
+			this.turnTime -= FPStage.deltaTime;
 			if (this.turnTime <= 0) {
 				if (this.direction == FPDirection.FACING_RIGHT) {
 					this.direction = FPDirection.FACING_LEFT;
@@ -383,11 +383,11 @@ public class Flamingo : FPBaseEnemy {
 		}
 		else if(this.direction == FPDirection.FACING_RIGHT) {
 			this.animator.Play("Default");
-			float kknee = -46;
-			float lenlen = -36;
+			float thighLength = -46;
+			float shinLength = -36;
 			
 			// Move the sprites
-			this.position.y = (this.startY - 21) + Mathf.Abs(Mathf.Cos((0.0174532925f * walkStep))) * 22;
+			this.position.y = (this.startY - 21) + Mathf.Abs(Mathf.Cos((Mathf.Deg2Rad * walkStep))) * 22;
 			
 			// Weird offsets for some patterns...
 			if(walkStep == 0 ) {
@@ -397,23 +397,23 @@ public class Flamingo : FPBaseEnemy {
 
 			this.shoulderSprite.xOffset = -15;
 			this.frontLegSpriteA.xOffset = -15;
-			this.frontLegSpriteA.angle = Mathf.Sin(0.0174532925f * walkStep) * -30;
+			this.frontLegSpriteA.angle = Mathf.Sin(Mathf.Deg2Rad * walkStep) * -30;
 			
-			// The knee is placed from the hip angle: kknee is the thigh length and sin(phase)*0.5
-			// is the swing in radians.
-			this.frontLegSpriteB.xOffset = frontLegSpriteA.xOffset + Mathf.Sin(Mathf.Sin(0.0174532925f * (walkStep)) * 0.5f) * kknee;
-			this.frontLegSpriteB.yOffset = frontLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(0.0174532925f * (walkStep)) * 0.5f) * kknee;
+			// The knee is placed thighLength from the hip along the hip angle; sin(phase)*0.5 is
+			// the swing in radians.
+			this.frontLegSpriteB.xOffset = frontLegSpriteA.xOffset + Mathf.Sin(Mathf.Sin(Mathf.Deg2Rad * (walkStep)) * 0.5f) * thighLength;
+			this.frontLegSpriteB.yOffset = frontLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(Mathf.Deg2Rad * (walkStep)) * 0.5f) * thighLength;
 			
 			this.frontLegSpriteC.xOffset = frontLegSpriteB.xOffset;
 			this.frontLegSpriteC.yOffset = frontLegSpriteB.yOffset;
-			this.frontLegSpriteC.angle = Mathf.Sin(0.0174532925f * (walkStep-80) ) * (-60) + 60;
+			this.frontLegSpriteC.angle = Mathf.Sin(Mathf.Deg2Rad * (walkStep-80) ) * (-60) + 60;
 			
-			// The foot is placed at the end of the shin, whose angle in degrees is the same
-			// expression used for the lower-leg angle. lenlen is the shin length.
-			this.frontLegSpriteD.xOffset = frontLegSpriteC.xOffset - Mathf.Sin(0.0174532925f * ((Mathf.Sin(0.0174532925f * ((walkStep - 80)))) * -60 + 60)) * lenlen;
-			this.frontLegSpriteD.yOffset = frontLegSpriteC.yOffset + Mathf.Cos(0.0174532925f * ((Mathf.Sin(0.0174532925f * ((walkStep - 80)))) * -60 + 60)) * lenlen;
+			// The foot is placed at the end of the shin, shinLength from the knee. The shin angle in
+			// degrees is the same expression used for the lower-leg angle.
+			this.frontLegSpriteD.xOffset = frontLegSpriteC.xOffset - Mathf.Sin(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * ((walkStep - 80)))) * -60 + 60)) * shinLength;
+			this.frontLegSpriteD.yOffset = frontLegSpriteC.yOffset + Mathf.Cos(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * ((walkStep - 80)))) * -60 + 60)) * shinLength;
 			
-			this.frontLegSpriteD.childSprite.sprite = this.frontLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(0.0174532925f*(walkStep + 90))*2+1), 2)];
+			this.frontLegSpriteD.childSprite.sprite = this.frontLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(Mathf.Deg2Rad*(walkStep + 90))*2+1), 2)];
 			
 			if(walkStep == 180) {
 				this.backLegSpriteA.yOffset = (int)spriteYOffset;
@@ -422,19 +422,19 @@ public class Flamingo : FPBaseEnemy {
 			this.backLegSpriteA.xOffset = -1;
 			// The back leg runs 180 degrees behind the front leg, so one foot is planted while the
 			// other lifts.
-			this.backLegSpriteA.angle = Mathf.Sin(0.0174532925f * (walkStep + 180)) * -30;
+			this.backLegSpriteA.angle = Mathf.Sin(Mathf.Deg2Rad * (walkStep + 180)) * -30;
         
-			this.backLegSpriteB.xOffset = backLegSpriteA.xOffset + Mathf.Sin(Mathf.Sin(0.0174532925f*(walkStep + 180))*0.5f) * kknee;
-			this.backLegSpriteB.yOffset = backLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(0.0174532925f*(walkStep + 180))*0.5f) * kknee;
+			this.backLegSpriteB.xOffset = backLegSpriteA.xOffset + Mathf.Sin(Mathf.Sin(Mathf.Deg2Rad*(walkStep + 180))*0.5f) * thighLength;
+			this.backLegSpriteB.yOffset = backLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(Mathf.Deg2Rad*(walkStep + 180))*0.5f) * thighLength;
         
 			this.backLegSpriteC.xOffset = backLegSpriteB.xOffset;
 			this.backLegSpriteC.yOffset = backLegSpriteB.yOffset;
-			this.backLegSpriteC.angle = Mathf.Sin(0.0174532925f * ((walkStep + 180)-80) ) * (-60) + 60;
+			this.backLegSpriteC.angle = Mathf.Sin(Mathf.Deg2Rad * ((walkStep + 180)-80) ) * (-60) + 60;
 
-			this.backLegSpriteD.xOffset = backLegSpriteC.xOffset - Mathf.Sin(0.0174532925f * ((Mathf.Sin(0.0174532925f * ((walkStep + 180) - 80))) * -60 + 60)) * lenlen;
-			this.backLegSpriteD.yOffset = backLegSpriteC.yOffset + Mathf.Cos(0.0174532925f * ((Mathf.Sin(0.0174532925f * ((walkStep + 180) - 80))) * -60 + 60)) * lenlen;
+			this.backLegSpriteD.xOffset = backLegSpriteC.xOffset - Mathf.Sin(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * ((walkStep + 180) - 80))) * -60 + 60)) * shinLength;
+			this.backLegSpriteD.yOffset = backLegSpriteC.yOffset + Mathf.Cos(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * ((walkStep + 180) - 80))) * -60 + 60)) * shinLength;
 
-			this.backLegSpriteD.childSprite.sprite = this.backLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(0.0174532925f*(walkStep + 270))*2+1), 2)];
+			this.backLegSpriteD.childSprite.sprite = this.backLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(Mathf.Deg2Rad*(walkStep + 270))*2+1), 2)];
 			//END
 			
 			if(walkStep > targetStep) {
@@ -455,11 +455,11 @@ public class Flamingo : FPBaseEnemy {
 		}
 		else if (this.direction == FPDirection.FACING_LEFT) {
 			this.animator.Play("Default");
-			float kknee = -46;
-			float lenlen = -36;
+			float thighLength = -46;
+			float shinLength = -36;
 			
 			// Move the sprites
-			this.position.y = (this.startY - 24) + Mathf.Abs(Mathf.Cos((0.0174532925f * walkStep))) * 22;
+			this.position.y = (this.startY - 24) + Mathf.Abs(Mathf.Cos((Mathf.Deg2Rad * walkStep))) * 22;
 			
 			// Weird offsets for some patterns...
 			if(walkStep == 180) {
@@ -470,38 +470,38 @@ public class Flamingo : FPBaseEnemy {
 			//IMPORTANT - FACING LEFT REVERSES A + B, C + D, 180 degree gap +
 			this.shoulderSprite.xOffset = 15;
 			this.frontLegSpriteA.xOffset = 15;
-			this.frontLegSpriteA.angle = Mathf.Sin(0.0174532925f * (walkStep + 180) ) * -30;
+			this.frontLegSpriteA.angle = Mathf.Sin(Mathf.Deg2Rad * (walkStep + 180) ) * -30;
 			
-			this.frontLegSpriteB.xOffset = frontLegSpriteA.xOffset + Mathf.Sin(Mathf.Sin(0.0174532925f * (walkStep + 180)) * 0.5f) * kknee;
-			this.frontLegSpriteB.yOffset = frontLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(0.0174532925f * (walkStep + 180)) * 0.5f) * kknee;
+			this.frontLegSpriteB.xOffset = frontLegSpriteA.xOffset + Mathf.Sin(Mathf.Sin(Mathf.Deg2Rad * (walkStep + 180)) * 0.5f) * thighLength;
+			this.frontLegSpriteB.yOffset = frontLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(Mathf.Deg2Rad * (walkStep + 180)) * 0.5f) * thighLength;
 			
 			this.frontLegSpriteC.xOffset = frontLegSpriteB.xOffset;
 			this.frontLegSpriteC.yOffset = frontLegSpriteB.yOffset;
-			this.frontLegSpriteC.angle = (Mathf.Sin(0.0174532925f * ((walkStep + 180) - 80) ) * (60) - 60);
+			this.frontLegSpriteC.angle = (Mathf.Sin(Mathf.Deg2Rad * ((walkStep + 180) - 80) ) * (60) - 60);
 			
-			this.frontLegSpriteD.xOffset = frontLegSpriteC.xOffset + Mathf.Sin(0.0174532925f * ((Mathf.Sin(0.0174532925f * ((walkStep + 180) - 80))) * -60 + 60)) * lenlen;
-			this.frontLegSpriteD.yOffset = frontLegSpriteC.yOffset + Mathf.Cos(0.0174532925f * ((Mathf.Sin(0.0174532925f * ((walkStep + 180) - 80))) * -60 +  60)) * lenlen;
+			this.frontLegSpriteD.xOffset = frontLegSpriteC.xOffset + Mathf.Sin(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * ((walkStep + 180) - 80))) * -60 + 60)) * shinLength;
+			this.frontLegSpriteD.yOffset = frontLegSpriteC.yOffset + Mathf.Cos(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * ((walkStep + 180) - 80))) * -60 +  60)) * shinLength;
 			
-			this.frontLegSpriteD.childSprite.sprite = this.frontLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(0.0174532925f*(walkStep + 270))*2+1), 2)];
+			this.frontLegSpriteD.childSprite.sprite = this.frontLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(Mathf.Deg2Rad*(walkStep + 270))*2+1), 2)];
 			
 			if(walkStep == 0) {
 				this.backLegSpriteA.yOffset = (int)spriteYOffset;
 			}
 			
 			this.backLegSpriteA.xOffset = 1;
-			this.backLegSpriteA.angle = Mathf.Sin(0.0174532925f * (walkStep) ) * -30;
+			this.backLegSpriteA.angle = Mathf.Sin(Mathf.Deg2Rad * (walkStep) ) * -30;
         
-			this.backLegSpriteB.xOffset = backLegSpriteA.xOffset - Mathf.Sin(Mathf.Sin(0.0174532925f*(walkStep))*0.5f) * (0-kknee);
-			this.backLegSpriteB.yOffset = backLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(0.0174532925f*(walkStep))*0.5f) * kknee;
+			this.backLegSpriteB.xOffset = backLegSpriteA.xOffset - Mathf.Sin(Mathf.Sin(Mathf.Deg2Rad*(walkStep))*0.5f) * (0-thighLength);
+			this.backLegSpriteB.yOffset = backLegSpriteA.yOffset + Mathf.Cos(Mathf.Sin(Mathf.Deg2Rad*(walkStep))*0.5f) * thighLength;
         
 			this.backLegSpriteC.xOffset = backLegSpriteB.xOffset;
 			this.backLegSpriteC.yOffset = backLegSpriteB.yOffset;
-			this.backLegSpriteC.angle = Mathf.Sin(0.0174532925f * ((walkStep) - 80) ) * (60) - 60;
+			this.backLegSpriteC.angle = Mathf.Sin(Mathf.Deg2Rad * ((walkStep) - 80) ) * (60) - 60;
 
-			this.backLegSpriteD.xOffset = backLegSpriteC.xOffset - Mathf.Sin(0.0174532925f * ((Mathf.Sin(0.0174532925f * ((walkStep - 80)))) * -60 + 60)) * (0-lenlen);
-			this.backLegSpriteD.yOffset = backLegSpriteC.yOffset + Mathf.Cos(0.0174532925f * ((Mathf.Sin(0.0174532925f *  ((walkStep - 80)))) * -60 + 60)) * lenlen;
+			this.backLegSpriteD.xOffset = backLegSpriteC.xOffset - Mathf.Sin(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad * ((walkStep - 80)))) * -60 + 60)) * (0-shinLength);
+			this.backLegSpriteD.yOffset = backLegSpriteC.yOffset + Mathf.Cos(Mathf.Deg2Rad * ((Mathf.Sin(Mathf.Deg2Rad *  ((walkStep - 80)))) * -60 + 60)) * shinLength;
 
-			this.backLegSpriteD.childSprite.sprite = this.backLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(0.0174532925f*(walkStep + 90))*2+1), 2)];
+			this.backLegSpriteD.childSprite.sprite = this.backLegSpriteDFrames[(int)Mathf.Min( Mathf.Max(0, Mathf.Sin(Mathf.Deg2Rad*(walkStep + 90))*2+1), 2)];
 			//END
 			
 			if(walkStep > targetStep) {
@@ -521,7 +521,7 @@ public class Flamingo : FPBaseEnemy {
 		// genericTimer counts how long the enemy has stood on a finished step. It drives both the
 		// shot and the next step.
 		if (this.walkStep == this.targetStep) { //All this to shoot AFTER the last step...
-			this.genericTimer += FPStage.deltaTime * 1;
+			this.genericTimer += FPStage.deltaTime;
 
 			// A shot needs the countdown to be used up, at least two time units of standing still,
 			// no post-turn delay, and no turn in progress.
@@ -597,12 +597,12 @@ public class Flamingo : FPBaseEnemy {
 		if (!this.frozen && this.freezeTimer > 0) {
 			this.useScaling = false;
 			
-			this.iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+			this.iceBlockBack = Instantiate(FPResources.childSprite[1]);
 			this.iceBlockBack.parentObject = this;
 			this.iceBlockBack.transform.localScale = new Vector3(1f, 2f, 1f);
 			this.iceBlockBack.yOffset = -8f;
 
-            this.iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+            this.iceBlock = Instantiate(FPResources.childSprite[0]);
 			this.iceBlock.parentObject = this;
 			this.iceBlock.transform.localScale = new Vector3(1f, 2f, 1f);
 			this.iceBlock.yOffset = -8f;
@@ -618,7 +618,7 @@ public class Flamingo : FPBaseEnemy {
 	private void State_Death() {
 		this.animator.speed = 0;
 
-		this.genericTimer += FPStage.deltaTime * 1;
+		this.genericTimer += FPStage.deltaTime;
 		
 		// Repeat with period 6 spawns a random explosion on every frame during the first time unit
 		// of each six-unit window, until the timer passes 10.
@@ -637,7 +637,7 @@ public class Flamingo : FPBaseEnemy {
 			// Randomize array
 			for(i = 0; i < this.debrisSprites.Length; i++) {
 				Sprite debrisBack = this.debrisSprites[i];
-				j = (int)UnityEngine.Random.Range(i, this.debrisSprites.Length);
+				j = UnityEngine.Random.Range(i, this.debrisSprites.Length);
 				
 				this.debrisSprites[i] = this.debrisSprites[j];
 				this.debrisSprites[j] = debrisBack;
@@ -685,8 +685,8 @@ public class Flamingo : FPBaseEnemy {
         {
             crystalRelease = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, this.position.x, this.position.y);
             crystalRelease.state = crystalRelease.State_Released;
-            crystalRelease.velocity.x = Mathf.Cos(dir * 0.0174532925f) * 5f;
-            crystalRelease.velocity.y = Mathf.Sin(dir * 0.0174532925f) * 5f;
+            crystalRelease.velocity.x = Mathf.Cos(dir * Mathf.Deg2Rad) * 5f;
+            crystalRelease.velocity.y = Mathf.Sin(dir * Mathf.Deg2Rad) * 5f;
         }
 	}
 	
@@ -697,7 +697,7 @@ public class Flamingo : FPBaseEnemy {
 		newDebris.velocity.x = UnityEngine.Random.Range(-8f, 8f) - 8 + (sprite + 0.5f) * (16f / this.debrisSprites.Length);
 		// Faster sideways pieces get less lift. A piece with x speed 8 and a roll of 14 leaves
 		// with y speed 8.
-		newDebris.velocity.y = (float)UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(newDebris.velocity.x) * 0.75f;
+		newDebris.velocity.y = UnityEngine.Random.Range(8f, 20f) - Mathf.Abs(newDebris.velocity.x) * 0.75f;
 		newDebris.gravityStrength = -0.7f;
 		newDebris.debrisSprite = this.debrisSprites[sprite];
 	}
