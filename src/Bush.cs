@@ -33,9 +33,9 @@ public class Bush : FPBaseObject {
 	// Update is called once per frame
 	void Update ()
 	{
-        // 0.0174532925 converts degrees to radians; the sway is a sine wave scaled by
+        // Mathf.Deg2Rad converts degrees to radians; the sway is a sine wave scaled by
         // angleIntensity, which shrinks over time.
-        angle = angleStart + (Mathf.Sin(0.0174532925f * angleStep) * -angleIntensity);
+        angle = angleStart + (Mathf.Sin(Mathf.Deg2Rad * angleStep) * -angleIntensity);
 
         // The bush reacts only once the last sway has fully died away, so a second hit cannot
         // restart it mid-swing.
@@ -61,16 +61,16 @@ public class Bush : FPBaseObject {
 
                         int i;
 
-                        FallingLeaf thing;
+                        FallingLeaf leaf;
 
                         // Leaves start on a 12-unit arc at 30, 60, 90, 120 and 150 degrees, 48
                         // units above the bush's origin.
                         for (i = 0; i < 5; i++)
                         {
-                            thing = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, position.x + (Mathf.Cos(0.0174532925f * (i * 30 + 30)) * 12f), position.y + (Mathf.Sin(0.0174532925f * (i * 30 + 30)) * 12f) + 48f);
-                            thing.leafSprite = leafSprite;
-                            thing.floatingSpeed = new Vector2(Mathf.Cos(0.0174532925f * (i * 30 + 30)) * (2 + (intensity * 0.5f)), Mathf.Sin(0.0174532925f * (i * 30 + 30)) * (3 + (intensity * 0.25f)));
-                            thing.duration = UnityEngine.Random.Range(50f, 100f);
+                            leaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, position.x + (Mathf.Cos(Mathf.Deg2Rad * (i * 30 + 30)) * 12f), position.y + (Mathf.Sin(Mathf.Deg2Rad * (i * 30 + 30)) * 12f) + 48f);
+                            leaf.leafSprite = leafSprite;
+                            leaf.floatingSpeed = new Vector2(Mathf.Cos(Mathf.Deg2Rad * (i * 30 + 30)) * (2 + (intensity * 0.5f)), Mathf.Sin(Mathf.Deg2Rad * (i * 30 + 30)) * (3 + (intensity * 0.25f)));
+                            leaf.duration = UnityEngine.Random.Range(50f, 100f);
                         }
                     }
                 }

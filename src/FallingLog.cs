@@ -23,7 +23,7 @@ public class FallingLog : FPBaseObject {
     float rotationSpeed;
 
 
-    Collider2D colliderSeesaw;
+    Collider2D logCollider;
 
     void OnDrawGizmosSelected()
     {
@@ -61,7 +61,7 @@ public class FallingLog : FPBaseObject {
     // Use this for initialization
     new void Start()
     {
-        colliderSeesaw = GetComponent<Collider2D>();
+        logCollider = GetComponent<Collider2D>();
 
         state = State_Default;
         base.Start();
@@ -86,7 +86,7 @@ public class FallingLog : FPBaseObject {
 
             // Players standing on this log's collider are told to rotate, so they follow the log's
             // tilt.
-            if (player.colliderGround == colliderSeesaw) {
+            if (player.colliderGround == logCollider) {
                 player.mustRotate = true;
 			}
         }
@@ -130,12 +130,12 @@ public class FallingLog : FPBaseObject {
         {
             while (FPStage.ForEach(ProtoPincerBall.classID, ref entity))
             {
-                ProtoPincerBall player = (ProtoPincerBall)entity;
+                ProtoPincerBall ball = (ProtoPincerBall)entity;
 
-                if (FPCollision.CheckOOBB(this, hbTouch, entity, player.hbTouch))
+                if (FPCollision.CheckOOBB(this, hbTouch, entity, ball.hbTouch))
                 {
                     // The ball that knocks the log down is stunned for 5 frame units.
-                    player.hitStun = 5f;
+                    ball.hitStun = 5f;
 
                     tag = "Terrain Platform";
 

@@ -40,8 +40,8 @@ public class Firefly : FPBaseObject {
     // Update is called once per frame
     void Update()
     {
-        position.x = start.x + (Mathf.Cos(0.0174532925f * offset.x) * range.x);
-        position.y = start.y + (Mathf.Sin(0.0174532925f * offset.y) * range.y);
+        position.x = start.x + (Mathf.Cos(Mathf.Deg2Rad * offset.x) * range.x);
+        position.y = start.y + (Mathf.Sin(Mathf.Deg2Rad * offset.y) * range.y);
 
         // x runs at twice the angular rate of y; with a 1 to 0.5 ratio the path closes every 720
         // frame units.

@@ -104,9 +104,9 @@ public class PlantBlock : FPBaseEnemy {
 
 	void InteractWithObjects () {
 		switch (DamageCheck()) {
-			case 1:
+			case FPHitResult.HIT_WEAK:
 				break;
-			case 2:
+			case FPHitResult.KILL:
 				FPAudio.PlayStaticSfx(sfxHit);
 
 				state = State_Death;
@@ -159,10 +159,10 @@ public class PlantBlock : FPBaseEnemy {
 		{
 			// The 16 leaves go around in 45-degree steps, so there are two rings; speed grows by
 			// 0.25 per index, and later leaves fly farther.
-			FallingLeaf thing2 = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, position.x + (Mathf.Cos(0.0174532925f * (i * 45 + 22.5f)) * 12f), position.y + (Mathf.Sin(0.0174532925f * (i * 45 + 22.5f)) * 12f));
-			thing2.leafSprite = leafSprite;
-			thing2.floatingSpeed = new Vector2(Mathf.Cos(0.0174532925f * (i * 45 + 22.5f)) * (2 + (i * 0.25f)), Mathf.Sin(0.0174532925f * (i * 45 + 22.5f)) * (2 + (i * 0.25f)));
-			thing2.duration = UnityEngine.Random.Range(50f, 100f);
+			FallingLeaf leaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, position.x + (Mathf.Cos(Mathf.Deg2Rad * (i * 45 + 22.5f)) * 12f), position.y + (Mathf.Sin(Mathf.Deg2Rad * (i * 45 + 22.5f)) * 12f));
+			leaf.leafSprite = leafSprite;
+			leaf.floatingSpeed = new Vector2(Mathf.Cos(Mathf.Deg2Rad * (i * 45 + 22.5f)) * (2 + (i * 0.25f)), Mathf.Sin(Mathf.Deg2Rad * (i * 45 + 22.5f)) * (2 + (i * 0.25f)));
+			leaf.duration = UnityEngine.Random.Range(50f, 100f);
 		}
 
 		// Impact Particle
@@ -256,13 +256,13 @@ public class PlantBlock : FPBaseEnemy {
 					accel = 0;
 
 					FPBaseObject entity;
-					FallingLeaf thing2 = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, position.x, position.y - 12);
+					FallingLeaf leaf = (FallingLeaf)FPStage.CreateStageObject(FallingLeaf.classID, position.x, position.y - 12);
 
 					float i = UnityEngine.Random.Range (0f, 16f);
 
-					thing2.leafSprite = leafSprite;
-					thing2.floatingSpeed = new Vector2(Mathf.Cos(0.0174532925f * (i * 45 + 22.5f)) * (2 + (i * 0.25f)), Mathf.Sin(0.0174532925f * (i * 45 + 22.5f)) * (2 + (i * 0.25f)));
-					thing2.duration = UnityEngine.Random.Range(50f, 100f);
+					leaf.leafSprite = leafSprite;
+					leaf.floatingSpeed = new Vector2(Mathf.Cos(Mathf.Deg2Rad * (i * 45 + 22.5f)) * (2 + (i * 0.25f)), Mathf.Sin(Mathf.Deg2Rad * (i * 45 + 22.5f)) * (2 + (i * 0.25f)));
+					leaf.duration = UnityEngine.Random.Range(50f, 100f);
 
 					isFalling = false;
 
