@@ -104,15 +104,15 @@ public class Pendurum : FPBaseEnemy
 		// White box sized at twice patrolWidth and patrolHeight, since Levitate swings sin(...) *
 		// width, i.e. from -width to +width.
 		Gizmos.color = new Color(1f, 1f, 1f, 1f);
+		Vector3 center;
+		center.z = 0;
 		Vector3 size;
-		size.z = 0;
-		Vector3 position;
-		position.z = 1;
-		position.y = patrolHeight * 2f;
-		position.x = patrolWidth * 2f;
-		size.y = transform.position.y;
-		size.x = transform.position.x;
-		Gizmos.DrawWireCube(size, position);
+		size.z = 1;
+		size.y = patrolHeight * 2f;
+		size.x = patrolWidth * 2f;
+		center.y = transform.position.y;
+		center.x = transform.position.x;
+		Gizmos.DrawWireCube(center, size);
 	}
 
 	private void Start ()
@@ -162,14 +162,14 @@ public class Pendurum : FPBaseEnemy
 	private void InteractWithObjects ()
 	{
 		// DamageCheck result: 1 is a hit, 2 is defeat, 4 is freeze.
-		int num = DamageCheck();
-		if (num != 0)
+		int damageResult = DamageCheck();
+		if (damageResult != 0)
 		{
-			if (num == 1)
+			if (damageResult == FPHitResult.HIT_WEAK)
 			{
 				flashTime = 2f;
 			}
-			else if (num == 2)
+			else if (damageResult == FPHitResult.KILL)
 			{
 				flashTime = 2f;
 				FPAudio.PlaySfx(sfxKO);
@@ -198,7 +198,7 @@ public class Pendurum : FPBaseEnemy
 				// the fall.
 				invincibility = 20f;
 			}
-			else if (num == 4)
+			else if (damageResult == FPHitResult.FREEZE)
 			{
 				// Health is put back to 1 so a frozen enemy is not counted as defeated.
 				health = 1f;
@@ -240,19 +240,19 @@ public class Pendurum : FPBaseEnemy
 			// Swing angle in degrees is sin(timer + 90) * ballAmplitude, so the chain swings
 			// between -ballAmplitude and +ballAmplitude around straight down. Example: amplitude
 			// 45, distance 100 gives an x offset of about ±71 at the ends of the swing.
-			childBall.xOffset = Mathf.Sin(0.0174532924f * Mathf.Sin(0.0174532924f * genericTimer + 90f) * ballAmplitude) * ballDistance;
+			childBall.xOffset = Mathf.Sin(Mathf.Deg2Rad * Mathf.Sin(Mathf.Deg2Rad * genericTimer + 90f) * ballAmplitude) * ballDistance;
 			// The ball hangs below the chain anchor, which sits 30 units under the body.
-			childBall.yOffset = Mathf.Cos(0.0174532924f * Mathf.Sin(0.0174532924f * genericTimer + 90f) * ballAmplitude) * (0f - ballDistance) - 30f;
+			childBall.yOffset = Mathf.Cos(Mathf.Deg2Rad * Mathf.Sin(Mathf.Deg2Rad * genericTimer + 90f) * ballAmplitude) * (0f - ballDistance) - 30f;
 			// Both lines share endpoints; the back line uses z 2 and the front line z 1, so the
 			// thin front line draws over the wide back line.
 			lineBack.SetPosition(0, transform.position + new Vector3(0f, -30f, 2f));
 			lineBack.SetPosition(1, transform.position + new Vector3(childBall.xOffset, childBall.yOffset, 2f));
 			// Widths wobble between 9 and 15 at each end at different rates, so the chain looks
 			// uneven.
-			lineBack.SetWidth(Mathf.Sin(0.0174532924f * genericTimer * 35f) * 3f + 12f, Mathf.Sin(0.0174532924f * genericTimer * 85f) * 3f + 12f);
+			lineBack.SetWidth(Mathf.Sin(Mathf.Deg2Rad * genericTimer * 35f) * 3f + 12f, Mathf.Sin(Mathf.Deg2Rad * genericTimer * 85f) * 3f + 12f);
 			lineFront.SetPosition(0, transform.position + new Vector3(0f, -30f, 1f));
 			lineFront.SetPosition(1, transform.position + new Vector3(childBall.xOffset, childBall.yOffset, 1f));
-			lineFront.SetWidth(Mathf.Sin(0.0174532924f * genericTimer * 35f) * 2f + 5f, Mathf.Sin(0.0174532924f * genericTimer * 85f) * 2f + 5f);
+			lineFront.SetWidth(Mathf.Sin(Mathf.Deg2Rad * genericTimer * 35f) * 2f + 5f, Mathf.Sin(Mathf.Deg2Rad * genericTimer * 85f) * 2f + 5f);
 			// The body bobs by half of how far the ball rises above its lowest point, which is
 			// zero at the bottom of the swing.
 			position.y += (0f - childBall.yOffset - ballDistance) * -0.5f;
@@ -264,29 +264,29 @@ public class Pendurum : FPBaseEnemy
 			hbAttack.enabled = true;
 			hbAttack.visible = true;
 			FPBaseObject other = null;
-			FPPlayer fPPlayer2;
+			FPPlayer player;
 			// Start distance larger than any expected horizontal gap, so the first player checked
 			// always sets the eye.
-			float num = 10000f;
+			float nearestDistance = 10000f;
 			while (FPStage.ForEach(FPPlayer.classID, ref other))
 			{
-				float num2 = Mathf.Abs(other.position.x - position.x);
-				if (num2 < num && childEye != null)
+				float distance = Mathf.Abs(other.position.x - position.x);
+				if (distance < nearestDistance && childEye != null)
 				{
-					num = num2;
+					nearestDistance = distance;
 					// The eye looks toward the horizontally nearest player, staying 5 units from
 					// its centre.
-					float num3 = Mathf.Atan2(position.y - other.position.y, other.position.x - position.x);
-					childEye.xOffset = Mathf.Cos(num3) * 5f;
-					childEye.yOffset = Mathf.Sin(num3) * -5f;
+					float eyeAngle = Mathf.Atan2(position.y - other.position.y, other.position.x - position.x);
+					childEye.xOffset = Mathf.Cos(eyeAngle) * 5f;
+					childEye.yOffset = Mathf.Sin(eyeAngle) * -5f;
 				}
-				fPPlayer2 = (FPPlayer)other;
-				if (FPCollision.CheckOOBB(this, hbAttack, other, fPPlayer2.hbTouch) && fPPlayer2.invincibilityTime <= 0f)
+				player = (FPPlayer)other;
+				if (FPCollision.CheckOOBB(this, hbAttack, other, player.hbTouch) && player.invincibilityTime <= 0f)
 				{
-					fPPlayer2.healthDamage += 0.5f;
+					player.healthDamage += 0.5f;
 					// The spark is placed three quarters of the way toward the player, jittered by
 					// up to 20 units.
-					FPStage.CreateStageObject(HitSpark.classID, (fPPlayer2.position.x * 3f + position.x) * 0.25f + Random.Range(-20f, 20f), (fPPlayer2.position.y * 3f + position.y) * 0.25f + Random.Range(-20f, 20f));
+					FPStage.CreateStageObject(HitSpark.classID, (player.position.x * 3f + position.x) * 0.25f + Random.Range(-20f, 20f), (player.position.y * 3f + position.y) * 0.25f + Random.Range(-20f, 20f));
 				}
 			}
 		}
@@ -310,13 +310,13 @@ public class Pendurum : FPBaseEnemy
 		{
 			patrolOffsetX -= 360f;
 		}
-		position.x = start.x + Mathf.Sin(0.0174532924f * patrolOffsetX) * patrolWidth;
+		position.x = start.x + Mathf.Sin(Mathf.Deg2Rad * patrolOffsetX) * patrolWidth;
 		patrolOffsetY += FPStage.deltaTime * patrolSpeedY;
 		if (patrolOffsetY >= 360f)
 		{
 			patrolOffsetY -= 360f;
 		}
-		position.y = start.y + Mathf.Sin(0.0174532924f * patrolOffsetY) * patrolHeight;
+		position.y = start.y + Mathf.Sin(Mathf.Deg2Rad * patrolOffsetY) * patrolHeight;
 	}
 
 	private void State_Frozen ()
@@ -343,16 +343,16 @@ public class Pendurum : FPBaseEnemy
 		position.y += velocity.y * FPStage.deltaTime;
 		// Spins while falling.
 		angle -= deathSpinSpeed;
-		int num = DamageCheck();
-		if (num != 0)
+		int damageResult = DamageCheck();
+		if (damageResult != 0)
 		{
-			if (num == 2)
+			if (damageResult == FPHitResult.KILL)
 			{
 				flashTime = 2f;
 				FPAudio.PlaySfx(sfxKO);
 				frozen = false;
 			}
-			else if (num == 4)
+			else if (damageResult == FPHitResult.FREEZE)
 			{
 				health = 1f;
 				state = State_Frozen;
@@ -365,9 +365,9 @@ public class Pendurum : FPBaseEnemy
 			for (int i = 0; i < debrisSprites.Length; i++)
 			{
 				Sprite sprite = debrisSprites[i];
-				int num2 = Random.Range(i, debrisSprites.Length);
-				debrisSprites[i] = debrisSprites[num2];
-				debrisSprites[num2] = sprite;
+				int swapIndex = Random.Range(i, debrisSprites.Length);
+				debrisSprites[i] = debrisSprites[swapIndex];
+				debrisSprites[swapIndex] = sprite;
 			}
 			for (int j = 0; j < debrisSprites.Length; j++)
 			{
@@ -385,12 +385,12 @@ public class Pendurum : FPBaseEnemy
 	private void Action_ReleaseCrystals ()
 	{
 		// Three crystals at 55, 90 and 125 degrees, each at speed 5, fanning upward.
-		for (float num = 55f; num <= 125f; num += 35f)
+		for (float launchAngle = 55f; launchAngle <= 125f; launchAngle += 35f)
 		{
 			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
 			itemCrystal.state = itemCrystal.State_Released;
-			itemCrystal.velocity.x = Mathf.Cos(num * 0.0174532924f) * 5f;
-			itemCrystal.velocity.y = Mathf.Sin(num * 0.0174532924f) * 5f;
+			itemCrystal.velocity.x = Mathf.Cos(launchAngle * Mathf.Deg2Rad) * 5f;
+			itemCrystal.velocity.y = Mathf.Sin(launchAngle * Mathf.Deg2Rad) * 5f;
 		}
 	}
 
