@@ -115,11 +115,11 @@ public class LineCutter : FPBaseEnemy
 		
 		// The prefab references are replaced by clones, so each enemy owns its own face and tail
 		// sprites.
-		faceSprite = Instantiate (faceSprite) as FPChildSprite;
+		faceSprite = Instantiate (faceSprite);
 		faceSprite.parentObject = this;
 		for (int i = 0; i < tailSprites.Length; i++)
 		{
-			tailSprites[i] = Instantiate (tailSprites[i]) as FPChildSprite;
+			tailSprites[i] = Instantiate (tailSprites[i]);
 			tailSprites[i].parentObject = this;
 			// Later tails sit slightly further back in depth, so they stack in a consistent order.
 			tailSprites[i].zOffset = i * 0.01f;
@@ -162,7 +162,7 @@ public class LineCutter : FPBaseEnemy
 	{
 		switch (DamageCheck ())
 		{
-		case 1:
+		case FPHitResult.HIT_WEAK:
 			//Flash White: You hit me, I'm invincible!
 			flashTime = 2.0f;
 			break;
@@ -170,7 +170,7 @@ public class LineCutter : FPBaseEnemy
 			//Blocked; You hit my shield, Ooh!
 			FPAudio.PlaySfx(sfxBlock);
 			break;
-		case 2:
+		case FPHitResult.KILL:
 			//Hit my weak spot, ouch!
 			spriteRenderer.sprite = bladeSprites[0];
 			for (int i = 0; i < tailSprites.Length; i++)
@@ -197,7 +197,7 @@ public class LineCutter : FPBaseEnemy
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			invincibility = 20.0f;
 			break;
-		case 4:
+		case FPHitResult.FREEZE:
 			// Freezing sets health to 1, so one more weak-point hit finishes it. Both hit boxes
 			// are turned off while frozen.
 			health = 1.0f;
@@ -248,10 +248,10 @@ public class LineCutter : FPBaseEnemy
 			// is a box of ±detectionRange around position + detectionOffset.
 			while (FPStage.ForEach(FPPlayer.classID, ref obj) == true)
 			{
-				float calc1 = Mathf.Abs(obj.position.x - position.x);
-				if (calc1 < lastDist)
+				float distance = Mathf.Abs(obj.position.x - position.x);
+				if (distance < lastDist)
 				{
-					lastDist = calc1;
+					lastDist = distance;
 					if (obj.position.x > position.x + detectionOffset.x - detectionRange.x && obj.position.x < position.x + detectionOffset.x + detectionRange.x &&
 					    obj.position.y > position.y + detectionOffset.y - detectionRange.y && obj.position.y < position.y + detectionOffset.y + detectionRange.y)
 					{
@@ -273,15 +273,15 @@ public class LineCutter : FPBaseEnemy
 	private void State_Appear ()
 	{
 		float timeMove = 6.0f;
-		float speed = 5.0f;
+		float rotateSpeed = 5.0f;
 		// The angle eases toward its target and clamps there, so it never overshoots.
 		if (angle > targetAngle[currentTargetAngle])
 		{
-			angle = Mathf.Max (angle - speed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
+			angle = Mathf.Max (angle - rotateSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		}
 		else if (angle < targetAngle[currentTargetAngle])
 		{
-			angle = Mathf.Min (angle + speed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
+			angle = Mathf.Min (angle + rotateSpeed * FPStage.deltaTime, targetAngle[currentTargetAngle]);
 		}
 		angleChangeTimer += FPStage.deltaTime * timeMove;
 		// The path only moves to the next angle while one exists. After that it holds the final
@@ -326,10 +326,10 @@ public class LineCutter : FPBaseEnemy
 		{
 			// The debris flies around targetAngle[0] ±30 degrees and starts 16 units out from the
 			// centre.
-			float calcAngle = (targetAngle[0] + UnityEngine.Random.Range (-30f, 30f));
-			Glass debris = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + Mathf.Cos (Mathf.Deg2Rad * calcAngle) * 16, position.y + Mathf.Sin (Mathf.Deg2Rad * calcAngle) * 16);
-			debris.velocity.x = Mathf.Cos (Mathf.Deg2Rad * calcAngle) * UnityEngine.Random.Range (4f, 8f);
-			debris.velocity.y = Mathf.Sin (Mathf.Deg2Rad * calcAngle) * UnityEngine.Random.Range (4f, 8f);
+			float debrisAngle = (targetAngle[0] + UnityEngine.Random.Range (-30f, 30f));
+			Glass debris = (Glass)FPStage.CreateStageObject(Glass.classID, position.x + Mathf.Cos (Mathf.Deg2Rad * debrisAngle) * 16, position.y + Mathf.Sin (Mathf.Deg2Rad * debrisAngle) * 16);
+			debris.velocity.x = Mathf.Cos (Mathf.Deg2Rad * debrisAngle) * UnityEngine.Random.Range (4f, 8f);
+			debris.velocity.y = Mathf.Sin (Mathf.Deg2Rad * debrisAngle) * UnityEngine.Random.Range (4f, 8f);
 			debris.gravityStrength = -0.7f;
 			debris.debrisSprite = digSprite;
 			
@@ -511,10 +511,10 @@ public class LineCutter : FPBaseEnemy
 			//Since there's multiple sprites, we need more than one ice block for this one
 			if (freezeTimer > 0)
 			{
-				iceBlockBack = Instantiate(FPResources.childSprite[1]) as FPChildSprite;
+				iceBlockBack = Instantiate(FPResources.childSprite[1]);
 				iceBlockBack.parentObject = this;
 				iceBlockBack.GetComponent<SpriteRenderer>().sortingOrder = -3;
-				iceBlock = Instantiate(FPResources.childSprite[0]) as FPChildSprite;
+				iceBlock = Instantiate(FPResources.childSprite[0]);
 				iceBlock.parentObject = this;
 				frozen = true;
 			}
@@ -535,13 +535,13 @@ public class LineCutter : FPBaseEnemy
 		
 		switch (DamageCheck ())
 		{
-		case 2:
+		case FPHitResult.KILL:
 			flashTime = 2.0f;
 			FPAudio.PlaySfx(sfxKO);
 			
 			frozen = false;
 			break;
-		case 4:
+		case FPHitResult.FREEZE:
 			health = 1.0f;
 			state = new FPObjectState(State_Frozen);
 			break;
