@@ -85,14 +85,14 @@ public class Saga : FPBaseEnemy
 
 	private void InteractWithObjects()
 	{
-		int num = DamageCheck();
-		if (num != 0)
+		int damage = DamageCheck();
+		if (damage != 0)
 		{
-			if (num == 1)
+			if (damage == FPHitResult.HIT_WEAK)
 			{
 				flashTime = 2f;
 			}
-			else if (num == 2)
+			else if (damage == FPHitResult.KILL)
 			{
 				flashTime = 2f;
 				FPAudio.PlaySfx(sfxKO);
@@ -100,7 +100,7 @@ public class Saga : FPBaseEnemy
 				state = State_Death;
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			}
-			else if (num == 4)
+			else if (damage == FPHitResult.FREEZE)
 			{
 				health = 1f;
 				state = State_Frozen;
@@ -133,8 +133,8 @@ public class Saga : FPBaseEnemy
 	private void State_Default()
 	{
 		// Cycle phase: 0 to 75 hidden, 75 to 150 shown, above 150 playing Hide.
-		float num = (FPStage.platformTimer + displayOffset) % 180f;
-		if (num > 150f)
+		float phase = (FPStage.platformTimer + displayOffset) % 180f;
+		if (phase > 150f)
 		{
 			animator.Play("Hide");
 			// Sprite and collider switch off only after the Hide clip has finished once.
@@ -144,7 +144,7 @@ public class Saga : FPBaseEnemy
 				boxCollider.enabled = false;
 			}
 		}
-		else if (num > 75f)
+		else if (phase > 75f)
 		{
 			// Move is restarted only when coming back from hidden or from another clip, so it does
 			// not restart every frame.
@@ -190,9 +190,9 @@ public class Saga : FPBaseEnemy
 			for (int i = 0; i < debrisSprites.Length; i++)
 			{
 				Sprite sprite = debrisSprites[i];
-				int num = Random.Range(i, debrisSprites.Length);
-				debrisSprites[i] = debrisSprites[num];
-				debrisSprites[num] = sprite;
+				int randomIndex = Random.Range(i, debrisSprites.Length);
+				debrisSprites[i] = debrisSprites[randomIndex];
+				debrisSprites[randomIndex] = sprite;
 			}
 			for (int j = 0; j < debrisSprites.Length; j++)
 			{
@@ -209,12 +209,12 @@ public class Saga : FPBaseEnemy
 	private void Action_ReleaseCrystals ()
 	{
 		// Three crystals at 55, 90 and 125 degrees, each at speed 5.
-		for (float num = 55f; num <= 125f; num += 35f)
+		for (float degrees = 55f; degrees <= 125f; degrees += 35f)
 		{
 			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
 			itemCrystal.state = itemCrystal.State_Released;
-			itemCrystal.velocity.x = Mathf.Cos(num * 0.0174532924f) * 5f;
-			itemCrystal.velocity.y = Mathf.Sin(num * 0.0174532924f) * 5f;
+			itemCrystal.velocity.x = Mathf.Cos(degrees * Mathf.Deg2Rad) * 5f;
+			itemCrystal.velocity.y = Mathf.Sin(degrees * Mathf.Deg2Rad) * 5f;
 		}
 	}
 

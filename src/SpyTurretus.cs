@@ -107,17 +107,17 @@ void Update() {
 void InteractWithObjects() {
 	switch(DamageCheck()) {
 	default: break;
-	case 1:
+	case FPHitResult.HIT_WEAK:
 		flashTime = 2;
 		break;
-	case 2:
+	case FPHitResult.KILL:
 		flashTime = 2;
 		FPAudio.PlaySfx(sfxKO);
 		state = State_Death;
 		activationMode = FPActivationMode.ALWAYS_ACTIVE;
 		invincibility = 20; // can no longer touch player
 		break;
-	case 4:
+	case FPHitResult.FREEZE:
 		health = 1;
 		state = State_Frozen;
 		animator.speed = 0; //freeze animator
@@ -163,18 +163,18 @@ void State_Default() {
 	if(velocity.y > 0 && actualY > start.y + patrolHeight || velocity.y < 0 && actualY < start.y - patrolHeight ) {
 		velocity.y = velocity.y * -1;
 	}
-	FPBaseObject so = null;
+	FPBaseObject player = null;
 	// Picks the player with the smallest horizontal distance; with no player inside 10000 units,
 	// direction and target keep their last values.
 	float closest = 10000; //distance fails if player is more than 10,000 units away, but that should never happen
-	while ( FPStage.ForEach( FPPlayer.classID , ref so ) )
-	{	float newDist = Mathf.Abs(so.position.x - position.x);
+	while ( FPStage.ForEach( FPPlayer.classID , ref player ) )
+	{	float newDist = Mathf.Abs(player.position.x - position.x);
 		if(newDist < closest) {
 			closest = newDist;
-			if(so.position.x < position.x) direction = FPDirection.FACING_LEFT;
+			if(player.position.x < position.x) direction = FPDirection.FACING_LEFT;
 			else direction = FPDirection.FACING_RIGHT;
-			target.x = so.position.x;
-			target.y = so.position.y;
+			target.x = player.position.x;
+			target.y = player.position.y;
 		}
     }
     
@@ -294,12 +294,12 @@ void State_Death() {
 	// Damage logic changed in death state
 	switch(DamageCheck()) {
 		default: break;
-		case 2:
+		case FPHitResult.KILL:
 		flashTime = 2;
 		FPAudio.PlaySfx(sfxKO);
 		frozen = false;
 		break;
-		case 4:
+		case FPHitResult.FREEZE:
 		health = 1;
 		state = State_Frozen;
 		animator.speed = 0; //freeze animator

@@ -140,20 +140,20 @@ public class TowerCannon : FPBase360Enemy
 		int dmg = DamageCheck();
 		switch (dmg)
 		{
-			case 1:
+			case FPHitResult.HIT_WEAK:
 				flashTime = 2;
 				break;
 			case 3:
 				FPAudio.PlaySfx(sfxBlock);
 				break;
-			case 2:
+			case FPHitResult.KILL:
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				state = State_Death;
 				// Stays active off screen so the death state can run to completion.
 				activationMode = FPActivationMode.ALWAYS_ACTIVE;
 				break;
-			case 4:
+			case FPHitResult.FREEZE:
 				// Health is pinned to 1 while frozen, so the next breaking hit comes back as a KO.
 				health = 1;
 				state = State_Frozen;
