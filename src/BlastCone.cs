@@ -140,10 +140,10 @@ public class BlastCone : FPBaseEnemy {
         //If got hit
         switch(DamageCheck())
         {
-            case 1://Weakened from attack
+            case FPHitResult.HIT_WEAK://Weakened from attack
                 flashTime = 2.0f;
                 break;
-            case 2://Killing Blow
+            case FPHitResult.KILL://Killing Blow
                 flashTime = 2.0f;
 
                 FPAudio.PlaySfx(sfxKO);
@@ -153,7 +153,7 @@ public class BlastCone : FPBaseEnemy {
                 invincibility = 20.0f;
                 break;
             // Health is set to 1 so any hit while frozen kills.
-            case 4://Frozen
+            case FPHitResult.FREEZE://Frozen
                 health = 1;
                 state = State_Frozen;
 
@@ -267,10 +267,10 @@ public class BlastCone : FPBaseEnemy {
         if (!frozen && freezeTimer > 0)
         {
             //generate temporary ice objects if unfrozen
-            iceBlockBack = (FPChildSprite)Instantiate(FPResources.childSprite[1]);
+            iceBlockBack = Instantiate(FPResources.childSprite[1]);
             iceBlockBack.parentObject = this;
             iceBlockBack.yOffset = 6.0f;
-            iceBlock = (FPChildSprite)Instantiate(FPResources.childSprite[0]);
+            iceBlock = Instantiate(FPResources.childSprite[0]);
             iceBlock.parentObject = this;
             iceBlock.yOffset = 6.0f;
             frozen = true;
@@ -291,7 +291,7 @@ public class BlastCone : FPBaseEnemy {
 
         switch (DamageCheck())
         {
-            case 2://Killing Blow
+            case FPHitResult.KILL://Killing Blow
                 flashTime = 2.0f;
 
                 FPAudio.PlaySfx(sfxKO);
@@ -300,7 +300,7 @@ public class BlastCone : FPBaseEnemy {
                 frozen = false;
 
                 break;
-            case 4://Frozen
+            case FPHitResult.FREEZE://Frozen
                 health = 1;
                 state = State_Frozen;
 

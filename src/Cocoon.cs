@@ -169,10 +169,10 @@ public class Cocoon : FPBaseEnemy
 		// DamageCheck result: 1 is a hit, 2 a knockout, 4 a freeze.
 		switch (DamageCheck())
 		{
-		case 1:
+		case FPHitResult.HIT_WEAK:
 			flashTime = 2f;
 			break;
-		case 2:
+		case FPHitResult.KILL:
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 			animator.Play("Destroyed");
@@ -182,7 +182,7 @@ public class Cocoon : FPBaseEnemy
 			releaseChildObjects = true;
 			invincibility = 20f;
 			break;
-		case 4:
+		case FPHitResult.FREEZE:
 			// Health is restored to 1 so the frozen enemy is not counted as dead while encased.
 			health = 1f;
 			state = State_Frozen;
@@ -218,8 +218,8 @@ public class Cocoon : FPBaseEnemy
 		// startX/startY. Angle = sin(swingOffset - segments*15 degrees) * swingIntensity degrees.
 		// With intensity 30 and offset at the peak, the bob hangs about 30 degrees off vertical;
 		// the -15 per link makes each link lag the one above.
-		offsetX = Mathf.Sin(Mathf.Sin(0.0174532924f * (swingOffset - segments * 15)) * 0.0174532924f * swingIntensity) * segments * 28;
-		offsetY = 0 - Mathf.Cos(Mathf.Sin(0.0174532924f * (swingOffset - segments * 15)) * 0.0174532924f * swingIntensity) * segments * 28;
+		offsetX = Mathf.Sin(Mathf.Sin(Mathf.Deg2Rad * (swingOffset - segments * 15)) * Mathf.Deg2Rad * swingIntensity) * segments * 28;
+		offsetY = 0 - Mathf.Cos(Mathf.Sin(Mathf.Deg2Rad * (swingOffset - segments * 15)) * Mathf.Deg2Rad * swingIntensity) * segments * 28;
 		position.x = startX + offsetX;
 		position.y = startY + offsetY;
 		// Kept in 0..360 so the float does not grow without bound; Sin is periodic, so the motion
@@ -340,11 +340,11 @@ public class Cocoon : FPBaseEnemy
 		switch (DamageCheck())
 		{
 		// A knockout during death only flashes and plays sound; state is already State_Death.
-		case 2:
+		case FPHitResult.KILL:
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 			break;
-		case 4:
+		case FPHitResult.FREEZE:
 			health = 1f;
 			state = State_Frozen;
 			animator.speed = 0f;
@@ -381,8 +381,8 @@ public class Cocoon : FPBaseEnemy
 		{
 			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
 			itemCrystal.state = itemCrystal.State_Released;
-			itemCrystal.velocity.x = Mathf.Cos(releaseAngle * ((float)Math.PI / 180f)) * 5f;
-			itemCrystal.velocity.y = Mathf.Sin(releaseAngle * ((float)Math.PI / 180f)) * 5f;
+			itemCrystal.velocity.x = Mathf.Cos(releaseAngle * Mathf.Deg2Rad) * 5f;
+			itemCrystal.velocity.y = Mathf.Sin(releaseAngle * Mathf.Deg2Rad) * 5f;
 		}
 	}
 

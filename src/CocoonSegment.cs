@@ -63,11 +63,11 @@ public class CocoonSegment : FPBaseEnemy
 	{
 		switch (DamageCheck())
 		{
-		case 1:
+		case FPHitResult.HIT_WEAK:
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxHit);
 			break;
-		case 2:
+		case FPHitResult.KILL:
 			flashTime = 2f;
 			FPAudio.PlaySfx(sfxKO);
 			spriteRenderer.sprite = destroyedSprite;
@@ -108,8 +108,8 @@ public class CocoonSegment : FPBaseEnemy
 			// Same pendulum formula as Cocoon.SwingUpdate with segmentID in place of the link
 			// count, so link i sits i*28 units along the swinging chain. Link 0 sits exactly at
 			// the anchor.
-			position.x = parentObject.startX + Mathf.Sin(Mathf.Sin(0.0174532924f * (parentObject.swingOffset - segmentID * 15)) * 0.0174532924f * parentObject.swingIntensity) * segmentID * 28;
-			position.y = parentObject.startY - Mathf.Cos(Mathf.Sin(0.0174532924f * (parentObject.swingOffset - segmentID * 15)) * 0.0174532924f * parentObject.swingIntensity) * segmentID * 28;
+			position.x = parentObject.startX + Mathf.Sin(Mathf.Sin(Mathf.Deg2Rad * (parentObject.swingOffset - segmentID * 15)) * Mathf.Deg2Rad * parentObject.swingIntensity) * segmentID * 28;
+			position.y = parentObject.startY - Mathf.Cos(Mathf.Sin(Mathf.Deg2Rad * (parentObject.swingOffset - segmentID * 15)) * Mathf.Deg2Rad * parentObject.swingIntensity) * segmentID * 28;
 		}
 		if (parentObject != null && parentObject.releaseChildObjects)
 		{

@@ -288,7 +288,7 @@ public class DrakeCoccoon : FPBaseEnemy {
 		}
 		
 		switch (DamageCheck()) {
-			case 1:
+			case FPHitResult.HIT_WEAK:
 			// Flashes for 2 time units; ShaderUpdate counts this down and then restores the normal
 			// material.
 			flashTime = 2;
@@ -298,7 +298,7 @@ public class DrakeCoccoon : FPBaseEnemy {
 			FPAudio.PlaySfx(sfxBlock);
 			break;
 
-			case 2:
+			case FPHitResult.KILL:
 			flashTime = 2;
 			FPAudio.PlaySfx(sfxKO);
 

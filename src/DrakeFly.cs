@@ -87,15 +87,15 @@ public class DrakeFly : FPBaseEnemy
 			Gizmos.DrawLine(start, end);
 		}
 		Gizmos.color = new Color(1f, 1f, 1f, 1f);
-		Vector3 start2;
-		start2.z = 0f;
+		Vector3 rangeCenter;
+		rangeCenter.z = 0f;
 		Vector3 size;
 		size.z = 1f;
 		size.y = flyHeight * 2f;
 		size.x = flyRange * 2f;
-		start2.y = base.transform.position.y;
-		start2.x = base.transform.position.x;
-		Gizmos.DrawWireCube(start2, size);
+		rangeCenter.y = base.transform.position.y;
+		rangeCenter.x = base.transform.position.x;
+		Gizmos.DrawWireCube(rangeCenter, size);
 	}
 
 	private void OnDrawGizmos()
@@ -177,10 +177,10 @@ public class DrakeFly : FPBaseEnemy
 	{
 		switch (DamageCheck())
 		{
-		case 1:
+		case FPHitResult.HIT_WEAK:
 			flashTime = 2f;
 			break;
-		case 2:
+		case FPHitResult.KILL:
 			flashTime = 2f;
 			// On knockout the body sprites are detached and scattered with half the head's
 			// velocity plus jitter, so they no longer follow a dead parent.
@@ -196,7 +196,7 @@ public class DrakeFly : FPBaseEnemy
 			state = State_Death;
 			activationMode = FPActivationMode.ALWAYS_ACTIVE;
 			break;
-		case 4:
+		case FPHitResult.FREEZE:
 			health = 1f;
 			state = State_Frozen;
 			animator.speed = 0f;
@@ -253,16 +253,16 @@ public class DrakeFly : FPBaseEnemy
 			// window. The >0 test skips the negative pause set by Action_FlipDirection.
 			if (shootTimer > 0 && Mathf.Repeat(shootTimer, 4) < 1f)
 			{
-				float posX;
+				float shotOffsetX;
 				if (direction == FPDirection.FACING_LEFT)
 				{
-					posX = -20f;
+					shotOffsetX = -20f;
 				}
 				else
 				{
-					posX = 20f;
+					shotOffsetX = 20f;
 				}
-				ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x + posX, position.y - 20f);
+				ProjectileBasic projectileBasic = (ProjectileBasic)FPStage.CreateStageObject(ProjectileBasic.classID, position.x + shotOffsetX, position.y - 20f);
 				projectileBasic.animatorController = projectileAnimator;
 				projectileBasic.animator = projectileBasic.GetComponent<Animator>();
 				projectileBasic.animator.runtimeAnimatorController = projectileBasic.animatorController;
@@ -286,16 +286,16 @@ public class DrakeFly : FPBaseEnemy
 			// Dust puffs about every 8 units while cooling down between bursts.
 			if (Mathf.Repeat(shootTimer, 8) < 1f)
 			{
-				float posX2;
+				float dustOffsetX;
 				if (direction == FPDirection.FACING_LEFT)
 				{
-					posX2 = -20f;
+					dustOffsetX = -20f;
 				}
 				else
 				{
-					posX2 = 20f;
+					dustOffsetX = 20f;
 				}
-				Dust dust = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + posX2, position.y - 20f);
+				Dust dust = (Dust)FPStage.CreateStageObject(Dust.classID, position.x + dustOffsetX, position.y - 20f);
 				dust.parentObject = null;
 				dust.velocity.x = shotVelocityX * 0.3f;
 				if (direction == FPDirection.FACING_LEFT)
@@ -374,14 +374,14 @@ public class DrakeFly : FPBaseEnemy
 		{
 			hoverStep -= 360f;
 		}
-		position.y = start.y + Mathf.Sin(0.0174532924f * -hoverStep) * flyHeight;
+		position.y = start.y + Mathf.Sin(Mathf.Deg2Rad * -hoverStep) * flyHeight;
 		float heightOffset = start.y - position.y;
 		for (int i = 0; i < body.Length; i++)
 		{
 			// Each segment's bob lags the head by 30 degrees per index, giving a wave along the
 			// body. The heightOffset term cancels the head's own bob because offsets are relative
 			// to the head.
-			body[i].yOffset = heightOffset + Mathf.Sin(0.0174532924f * (0f - hoverStep + (i + 1) * 30)) * flyHeight;
+			body[i].yOffset = heightOffset + Mathf.Sin(Mathf.Deg2Rad * (0f - hoverStep + (i + 1) * 30)) * flyHeight;
 			if (body[i].xOffset > targetXOffset[i])
 			{
 				// Offsets slide toward the mirrored target at flySpeed and clamp at it, so the
@@ -419,8 +419,8 @@ public class DrakeFly : FPBaseEnemy
 		{
 			ItemCrystal itemCrystal = (ItemCrystal)FPStage.CreateStageObject(ItemCrystal.classID, position.x, position.y);
 			itemCrystal.state = itemCrystal.State_Released;
-			itemCrystal.velocity.x = Mathf.Cos(releaseAngle * ((float)System.Math.PI / 180f)) * 5f;
-			itemCrystal.velocity.y = Mathf.Sin(releaseAngle * ((float)System.Math.PI / 180f)) * 5f;
+			itemCrystal.velocity.x = Mathf.Cos(releaseAngle * Mathf.Deg2Rad) * 5f;
+			itemCrystal.velocity.y = Mathf.Sin(releaseAngle * Mathf.Deg2Rad) * 5f;
 		}
 	}
 

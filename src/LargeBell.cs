@@ -80,7 +80,7 @@ public class LargeBell : FPBaseEnemy
         switch (DamageCheck())
         {
             // Only damage result 2 releases items and rings; other results are ignored.
-            case 2:
+            case FPHitResult.KILL:
                 {
                     if (containsCrystals == true)
                     {

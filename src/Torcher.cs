@@ -127,13 +127,13 @@ void InteractWithObjects() {
 	position.y = start.y + Mathf.Cos(angle*Mathf.Deg2Rad) * offset.y + Mathf.Sin(angle*Mathf.Deg2Rad) * -offset.x;
 	baseSprite.yOffset = -offset.y;
 	switch(DamageCheck()) {
-	case 1:
+	case FPHitResult.HIT_WEAK:
 		flashTime = 2;
 		break;
 	case 3:
 		FPAudio.PlaySfx(sfxBlock);
 		break;
-	case 2:
+	case FPHitResult.KILL:
 		flashTime = 2;
 		FPAudio.PlaySfx(sfxKO);
 		// Releases the base sprite so it stays behind while the body falls away.
@@ -141,7 +141,7 @@ void InteractWithObjects() {
 		state = State_Death;
 		activationMode = FPActivationMode.ALWAYS_ACTIVE;
 		break;
-	case 4:
+	case FPHitResult.FREEZE:
 		health = 1;
 		state = State_Frozen;
 		animator.speed = 0; //freeze animator
@@ -205,7 +205,7 @@ void State_Shooting() {
 		FPAudio.PlaySfx(sfxShoot);
 	}
 	else {
-		offset.y = Mathf.Sin(shootTimer*Mathf.Deg2Rad*70f)*1-10;
+		offset.y = Mathf.Sin(shootTimer*Mathf.Deg2Rad*70f)-10;
 		transform.localScale = new Vector3(((Mathf.Sin(shootTimer*Mathf.Deg2Rad*70f))*-0.025f)+1.1f,((Mathf.Sin(shootTimer*Mathf.Deg2Rad*70f))*0.025f)+0.9f,1); 
 		gunSprite.transform.localScale = new Vector3(((Mathf.Sin(shootTimer*Mathf.Deg2Rad*70f))*-0.025f)+1.25f,((Mathf.Sin(shootTimer*Mathf.Deg2Rad*70f))*0.025f)+0.975f,1); 
 		gunSprite.childSprite.sprite = gunFrames[1];
@@ -307,13 +307,13 @@ void Action_ReleaseCrystals()
 
 void Action_Debris(int sprite)
 {
-	Debris obj = (Debris) FPStage.CreateStageObject(Debris.classID, position.x, position.y);
+	Debris debris = (Debris) FPStage.CreateStageObject(Debris.classID, position.x, position.y);
 	FPCamera.stageCamera.targetPlayer.screenShake=Mathf.Max(FPCamera.stageCamera.targetPlayer.screenShake,10);
-	obj.velocity.x = Random.Range(-8f, 8f) -8+(sprite+0.5f)*(16f/debrisSprites.Length);
-	obj.velocity.y = Random.Range(8f, 20f) -Mathf.Abs(obj.velocity.x)*0.75f;
-	obj.gravityStrength = -0.7f;
-	obj.debrisSprite = debrisSprites[sprite];
-	obj.playSound = true;
+	debris.velocity.x = Random.Range(-8f, 8f) -8+(sprite+0.5f)*(16f/debrisSprites.Length);
+	debris.velocity.y = Random.Range(8f, 20f) -Mathf.Abs(debris.velocity.x)*0.75f;
+	debris.gravityStrength = -0.7f;
+	debris.debrisSprite = debrisSprites[sprite];
+	debris.playSound = true;
 }
 
 }

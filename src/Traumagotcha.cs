@@ -168,10 +168,10 @@ public class Traumagotcha : FPBaseEnemy
 		int damage = DamageCheck();
 		switch (damage)
 		{
-			case 1:
+			case FPHitResult.HIT_WEAK:
 				flashTime = 2;
 				break;
-			case 2:
+			case FPHitResult.KILL:
 				flashTime = 2;
 
 				// Lasers are destroyed on KO. The orbs are detached and thrown off with half the
@@ -203,7 +203,7 @@ public class Traumagotcha : FPBaseEnemy
 				// during the fall.
 				invincibility = 20;
 				break;
-			case 4:
+			case FPHitResult.FREEZE:
 				for (int i = 0; i < childLaser.Length; i++)
 				{
 					if (childOrb[i] != null)
@@ -324,16 +324,16 @@ public class Traumagotcha : FPBaseEnemy
 		}
 
 		FPBaseObject p = null;
-		float lastTarg = 10000;
+		float closestXDistance = 10000;
 		// The target is the player closest in x only. Vertical distance is ignored.
 		while (FPStage.ForEach(FPPlayer.classID, ref p))
 		{
-			FPPlayer e = (FPPlayer)p;
+			FPPlayer player = (FPPlayer)p;
 			float xDif = Mathf.Abs(p.position.x - position.x);
-			if (xDif < lastTarg)
+			if (xDif < closestXDistance)
 			{
-				lastTarg = xDif;
-				targetPlayer = e;
+				closestXDistance = xDif;
+				targetPlayer = player;
 			}
 		}
 
@@ -532,15 +532,15 @@ public class Traumagotcha : FPBaseEnemy
 		position.y += velocity.y * FPStage.deltaTime;
 		angle -= deathSpinSpeed;
 
-		int weak = DamageCheck();
-		switch (weak)
+		int damage = DamageCheck();
+		switch (damage)
 		{
-			case 2:
+			case FPHitResult.KILL:
 				flashTime = 2;
 				FPAudio.PlaySfx(sfxKO);
 				frozen = false;
 				break;
-			case 4:
+			case FPHitResult.FREEZE:
 				health = 1;
 				state = State_Frozen;
 				animator.speed = 0;
